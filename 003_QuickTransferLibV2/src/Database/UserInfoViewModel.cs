@@ -1,0 +1,297 @@
+using System;
+using System.Linq;
+using System.ComponentModel;
+using QuickTransferLibV2.Misc;
+using QuickTransferLibV2.Logs;
+using QuickTransferLibV2.Configs;
+
+namespace QuickTransferLibV2.Database
+{
+    public class UserInfoViewModel : SyncInteraction, INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void NotifyPropertyChanged(String propertyName)
+        {
+            if (null != PropertyChanged)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        DatabaseContent m_DatabaseContent = GlobalConfigInstance.m_DatabaseContent;
+
+        private UserInfo m_CurrentUserInfo = null;
+        public UserInfo CurrentUserInfo
+        {
+            get
+            {
+                return m_CurrentUserInfo;
+            }
+            set
+            {
+                m_CurrentUserInfo = value;
+                this.NotifyPropertyChanged("UserContent");
+            }
+        }
+
+        public void LoadUserInfoFromDatabase(string userName)
+        {
+            if(null == userName)
+            {
+                return;
+            }
+            
+            BeginInteraction();
+            var userInfo = from user in m_DatabaseContent.tab_UserInfo
+                           where user.UserName == userName
+                           select user;
+            EndInteraction();
+
+            if (userInfo.Any())
+            {
+                CurrentUserInfo = userInfo.First();
+            }
+        }
+
+        public void AddNewUserInfo(UserInfo userInfo)
+        {
+            if (null != userInfo)
+            {
+                
+                BeginInteraction();
+                var users = from user in m_DatabaseContent.tab_UserInfo
+                            where user.UserName == userInfo.UserName
+                            select user;
+                EndInteraction();
+
+                if (0 == users.Count())
+                {
+                    CurrentUserInfo = userInfo;
+                    BeginInteraction();
+                    DatabaseContent.Insert<UserInfo>(userInfo, GlobalConfigInstance.m_DatabaseContent.tab_UserInfo, true);
+                    EndInteraction();
+                }
+                else
+                {
+                    var user = users.First();
+                    user.AutoLogon = userInfo.AutoLogon;
+                    user.Password = userInfo.Password;
+                    
+                    BeginInteraction();
+                    DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+                    EndInteraction();
+                }
+            }
+        }
+
+        public void ChangerUserPassword(String userName, String password)
+        {
+            BeginInteraction();
+            var users = from user in m_DatabaseContent.tab_UserInfo
+                        where user.UserName == userName
+                        select user;
+            EndInteraction();
+
+            if (users.Any())
+            {
+                UserInfo user = users.First();
+                if (user.Password != password)
+                {
+                    user.Password = password;
+                    DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+                }
+            }
+        }
+
+        public void SetUserPushNotify(String userName, PushNotifyStatus pushStatus, bool bEnable)
+        {
+            BeginInteraction();
+            var users = from user in m_DatabaseContent.tab_UserInfo
+                        where user.UserName == userName
+                        select user;
+            EndInteraction();
+
+            if (users.Any())
+            {
+                UserInfo user = users.First();
+                if (null == user.PushNotifySwitch) user.PushNotifySwitch = PushNotifyStatus.Toast_Enable;
+                if (bEnable)
+                {
+                    user.PushNotifySwitch |= pushStatus;
+                }
+                else
+                {
+                    user.PushNotifySwitch &= ~pushStatus;
+                }
+
+                GlobalConfigInstance.LogonUserInfo.CurrentUserInfo.PushNotifySwitch = user.PushNotifySwitch;
+                DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+            }
+        }
+
+        public void SetUserWeiboBinding(String userName, WeiBoBindStatus bindStatus, bool bBind, string key = null)
+        {
+            BeginInteraction();
+            var users = from user in m_DatabaseContent.tab_UserInfo
+                        where user.UserName == userName
+                        select user;
+            EndInteraction();
+
+            if (users.Any())
+            {
+                UserInfo user = users.First();
+                if (bBind)
+                {
+                    user.UserWeiboBindStatus |= bindStatus;
+                }
+                else
+                {
+                    user.UserWeiboBindStatus &= ~bindStatus;
+                }
+
+                CurrentUserInfo.UserWeiboBindStatus = user.UserWeiboBindStatus;
+
+                if ((bindStatus & WeiBoBindStatus.SinaWeibo) > 0)
+                {
+                    user.SinaKey = key;
+                    CurrentUserInfo.SinaKey = key;
+                }
+                if ((bindStatus & WeiBoBindStatus.TencentWeibo) > 0)
+                {
+                    user.TencentKey = key;
+                    CurrentUserInfo.TencentKey = key;
+                }
+                if ((bindStatus & WeiBoBindStatus.RenRenWeibo) > 0)
+                {
+                    user.RenRenKey = key;
+                    CurrentUserInfo.RenRenKey = key;
+                }
+                if ((bindStatus & WeiBoBindStatus.FacebookWeibo) > 0)
+                {
+                    user.FacebookKey = key;
+                    CurrentUserInfo.FacebookKey = key;
+                }
+
+                DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+            }
+        }
+
+        public void SetUserAutoLogo(String userName, bool bAutologon)
+        {
+            BeginInteraction();
+            var users = from user in m_DatabaseContent.tab_UserInfo
+                        where user.UserName == userName
+                        select user;
+            EndInteraction();
+
+            if (users.Any())
+            {
+                UserInfo user = users.First();
+                user.AutoLogon = bAutologon;
+                DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+            }
+        }
+
+        public void SetUserLogonStatus(string userName, bool bLogonStatus)
+        {
+            if(CurrentUserInfo.UserName == userName)
+            {
+                CurrentUserInfo.LogonStatus = bLogonStatus;
+            }
+        }
+
+        public UserInfo GetUserInfo(string userName)
+        {
+            BeginInteraction();
+            var users = from user in m_DatabaseContent.tab_UserInfo
+                        where user.UserName == userName
+                        select user;
+            EndInteraction();
+
+            if (users.Any())
+            {
+                return users.First();
+            }
+
+            return null;
+        }
+
+        public void SetUserGuidSprits(string userName, GuidSpritsStatus guidStatus)
+        {
+            BeginInteraction();
+            var users = from user in m_DatabaseContent.tab_UserInfo
+                        where user.UserName == userName
+                        select user;
+            EndInteraction();
+
+            if (users.Any())
+            {
+                UserInfo user = users.First();
+                user.GuidSprits |= guidStatus;
+                DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+            }
+
+            if (null != CurrentUserInfo)
+            {
+                if (CurrentUserInfo.UserName == userName)
+                {
+                    CurrentUserInfo.GuidSprits |= guidStatus;
+                }
+            }
+        }
+
+        public void SetUserAddInfo(string userName, string nikeName = null, string customIcon = null)
+        {
+            try
+            {
+                string localCode = HelperPhoneNumber.GetLocationCode(userName);
+                if (string.IsNullOrEmpty(localCode))
+                {
+                    localCode = "0086";
+                }
+                string localPhone = HelperPhoneNumber.RemoveLocationNumber(userName);
+
+                BeginInteraction();
+                var users = from user in m_DatabaseContent.tab_UserInfo
+                            where user.UserName == localPhone && user.Location == localCode
+                            select user;
+                EndInteraction();
+
+                if (users.Any())
+                {
+                    UserInfo user = users.First();
+                    if (null != nikeName)
+                    {
+                        user.NikeName = nikeName;
+                    }
+                    if (RegexFormat.IsVaildImagePath(customIcon))
+                    {
+                        user.CustomIcon = customIcon;
+                    }
+
+                    DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+                }
+
+                if (null != CurrentUserInfo)
+                {
+                    if (CurrentUserInfo.UserName == userName)
+                    {
+                        if (null != nikeName)
+                        {
+                            CurrentUserInfo.NikeName = nikeName;
+                        }
+                        if (RegexFormat.IsVaildImagePath(customIcon))
+                        {
+                            CurrentUserInfo.CustomIcon = customIcon;
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, e.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuickTransferLibV2.Protocol
+{
+	public class PushLogoutProtocol : PushProtocolBase<PushLogout_Resposne>
+	{
+		protected override int PUSH_PROTOCOL_ID { get { return 22; } }
+	}
+}
