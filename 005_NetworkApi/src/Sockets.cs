@@ -35,7 +35,7 @@ namespace NetworkApi
         {
             GCHandle pinnedArray = GCHandle.Alloc(buffer, GCHandleType.Pinned);
             IntPtr pointer = pinnedArray.AddrOfPinnedObject();
-            IntPtr pPlusOffest = new IntPtr(pointer.ToInt32() + offset);
+            IntPtr pPlusOffest = new IntPtr(pointer.ToInt64() + offset);
             int res = m_netSocketInterface.SendBytes(socket, pPlusOffest, byteCount, flags);
             pinnedArray.Free();
             return res;
@@ -55,7 +55,7 @@ namespace NetworkApi
         {
             GCHandle pinnedArray = GCHandle.Alloc(buffer, GCHandleType.Pinned);
             IntPtr pointer = pinnedArray.AddrOfPinnedObject();
-            IntPtr pPlusOffest = new IntPtr(pointer.ToInt32() + offset);
+            IntPtr pPlusOffest = new IntPtr(pointer.ToInt64() + offset);
             int res = m_netSocketInterface.ReadBytes(socket, pPlusOffest, byteCount);
             pinnedArray.Free();
             return res; 
