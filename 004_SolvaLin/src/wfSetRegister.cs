@@ -132,7 +132,7 @@ namespace SolvaLin
         {
             try
             {
-                Process p1 = Process.GetProcessById(Pid);
+                using (Process p1 = Process.GetProcessById(Pid)) { }
             }
             catch
             {
