@@ -34,6 +34,11 @@ namespace QuickTransferLibV2.Configs
         Tile_Enable=1
     }
 
+    public enum DEVICE_OS_TYPE
+    {
+        DEVICE_OS_WIN7PUSH = ParamConst.OS_WindowsPhone7_5,
+    }
+
     public enum WeiBoBindStatus
     {
         Sian_Binded=1,

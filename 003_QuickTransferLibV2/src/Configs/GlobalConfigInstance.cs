@@ -17,6 +17,16 @@ namespace QuickTransferLibV2.Configs
         private static MessageItemCollection m_MsgItemViewModel = null;
         private static FriendViewModel m_FriendViewModel = null;
 
+        public static readonly QuickTransferLibV2.Backup.PageNavigationTool MainPageNavigationTool = new QuickTransferLibV2.Backup.PageNavigationTool();
+
+        /// <summary>
+        /// 登录过的账号(用户信息)
+        /// </summary>
+        public static UserInfoViewModel AccountHistoryViewModel
+        {
+            get { return m_LogonUserInfo; }
+        }
+
         public static AdminConfigInfoViewModel AdminConfigViewModel
         {
             get

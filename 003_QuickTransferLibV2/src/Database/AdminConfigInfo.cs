@@ -131,6 +131,12 @@ namespace QuickTransferLibV2.Database
             }
             #endregion
         }
+
+        public void UpdateCurrentLogoned(string userName)
+        {
+            VariableParam.m_LogonUser = userName;
+            HelperAppSetting.SaveSetting<string>(AppSettingKeys.Key_LastLogonUser, userName);
+        }
     }
 
 

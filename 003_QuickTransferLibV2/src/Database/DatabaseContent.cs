@@ -2,7 +2,6 @@ using System;
 using System.Data.Linq;
 using System.Threading;
 using System.Collections.Generic;
-using System.Windows.Controls;
 
 using Microsoft.Phone.Data.Linq;
 

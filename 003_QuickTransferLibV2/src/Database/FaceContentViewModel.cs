@@ -6,7 +6,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Data.Linq.Mapping;
 using System.Collections.ObjectModel;
-using Microsoft.Phone.Data.Linq.Attributes;
 using System.Collections;
 
 using QuickTransferLibV2.Logs;

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Data.Linq;
 using System.ComponentModel;
 using System.Collections.ObjectModel;

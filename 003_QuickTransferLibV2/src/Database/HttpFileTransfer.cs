@@ -1,9 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Data.Linq.Mapping;
 using System.Data.Linq;
 using Microsoft.Phone.Data.Linq.Mapping;

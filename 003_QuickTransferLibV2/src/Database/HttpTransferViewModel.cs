@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Data.Linq;
 using System.ComponentModel;
-using QuickTransferLibV2.Information;
 using QuickTransferLibV2.Internet;
 using QuickTransferLibV2.Configs;
 using QuickTransferLibV2.Logs;
@@ -32,7 +27,7 @@ namespace QuickTransferLibV2.Database
         public void LoadHttpTransferFromDatabase()
         {
             BeginInteraction();
-            var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where (int)transfer.TransferState != (int)TransferStatus.Downloaded select transfer;
+            var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where (int)transfer.TransferState != (int)TransferStatus.TaskStatusFinish select transfer;
             m_HttpFileTransferQuery.ToList();
             EndInteraction();
         }
@@ -87,7 +82,7 @@ namespace QuickTransferLibV2.Database
         public bool CheckIfDownloaded(string serverURL)
         {
             BeginInteraction();
-            var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where transfer.ServerURL == serverURL && (int)transfer.TransferState != (int)TransferStatus.Downloaded select transfer;
+            var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where transfer.ServerURL == serverURL && (int)transfer.TransferState != (int)TransferStatus.TaskStatusFinish select transfer;
             List<HttpFileTransfer> m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
             EndInteraction();
 

@@ -123,5 +123,15 @@ namespace QuickTransferLibV2.Database
         /// Dynamic
         /// </summary>
         public bool LogonStatus { get; set; }
+
+        public DateTime ExpireTime { get; set; }
+
+        public string CertifierId { get { return VariableParam.m_CertigierID; } set { VariableParam.m_CertigierID = value; } }
+
+        public string VerifyCode { get; set; }
+
+        public string UserPassword { get { return Password; } set { Password = value; } }
+
+        public bool UserIsRegister { get; set; }
     }
 }

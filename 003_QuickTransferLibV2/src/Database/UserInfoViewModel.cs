@@ -21,6 +21,31 @@ namespace QuickTransferLibV2.Database
 
         DatabaseContent m_DatabaseContent = GlobalConfigInstance.m_DatabaseContent;
 
+        public EventHandler CertigierIdChanged;
+
+        public bool UserIsRegister
+        {
+            get { return CurrentUserInfo != null && CurrentUserInfo.UserIsRegister; }
+        }
+
+        public void SaveDataBaseConfig()
+        {
+            BeginInteraction();
+            DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+            EndInteraction();
+        }
+
+        public void UpdateUserInfo(UserInfo userInfo)
+        {
+            AddNewUserInfo(userInfo);
+        }
+
+        // 登录过的账号
+        public void AddContent(string userName, string password)
+        {
+            AddNewUserInfo(new UserInfo { UserName = userName, Password = password });
+        }
+
         private UserInfo m_CurrentUserInfo = null;
         public UserInfo CurrentUserInfo
         {
@@ -152,22 +177,22 @@ namespace QuickTransferLibV2.Database
 
                 CurrentUserInfo.UserWeiboBindStatus = user.UserWeiboBindStatus;
 
-                if ((bindStatus & WeiBoBindStatus.SinaWeibo) > 0)
+                if ((bindStatus & WeiBoBindStatus.Sian_Binded) > 0)
                 {
                     user.SinaKey = key;
                     CurrentUserInfo.SinaKey = key;
                 }
-                if ((bindStatus & WeiBoBindStatus.TencentWeibo) > 0)
+                if ((bindStatus & WeiBoBindStatus.Tentent_Binded) > 0)
                 {
                     user.TencentKey = key;
                     CurrentUserInfo.TencentKey = key;
                 }
-                if ((bindStatus & WeiBoBindStatus.RenRenWeibo) > 0)
+                if ((bindStatus & WeiBoBindStatus.RenRen_Binded) > 0)
                 {
                     user.RenRenKey = key;
                     CurrentUserInfo.RenRenKey = key;
                 }
-                if ((bindStatus & WeiBoBindStatus.FacebookWeibo) > 0)
+                if ((bindStatus & WeiBoBindStatus.Facebook_Binded) > 0)
                 {
                     user.FacebookKey = key;
                     CurrentUserInfo.FacebookKey = key;

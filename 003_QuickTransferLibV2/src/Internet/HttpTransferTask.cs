@@ -4,10 +4,6 @@ using System.Net;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
-using System.Windows.Shapes;
 using System.Threading;
 
 using QuickTransferLibV2.Configs;

@@ -7,7 +7,6 @@ using System.IO;
 
 using QuickTransferLibV2.Logs;
 using QuickTransferLibV2.Configs;
-using QuickTransferLibV2.LanguageInfo;
 
 namespace QuickTransferLibV2.Internet
 {

@@ -8,13 +8,11 @@ using Microsoft.Phone.Info;
 using System.Windows;
 using QuickTransferLibV2.Logs;
 using System.Windows.Media.Imaging;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.Reflection;
 using QuickTransferLibV2.Configs;
 using System.Windows.Threading;
 using Microsoft.Phone.Controls;
-using System.Windows.Resources;
 
 namespace QuickTransferLibV2.Misc
 {

@@ -121,7 +121,7 @@ namespace QuickTransferLibV2.Procedure
         {
             if (GlobalConfigInstance.LogonUserInfo.CurrentUserInfo == null)
             {
-                GlobalConfigInstance.LogonUserInfo.CurrentUserInfo = new Database.LogonedUserInfo();
+                GlobalConfigInstance.LogonUserInfo.CurrentUserInfo = new Database.UserInfo();
             }
 
             GlobalConfigInstance.LogonUserInfo.CurrentUserInfo.UserName = strPhoneNumber;
@@ -129,6 +129,48 @@ namespace QuickTransferLibV2.Procedure
              GlobalConfigInstance.AdminConfigViewModel.UpdateCurrentLogoned(strPhoneNumber);
              GlobalConfigInstance.AccountHistoryViewModel.AddContent(strPhoneNumber, strPassWord);
             SignInToQuickTransfer();
+        }
+
+        public static bool IsLogoned()
+        {
+            return GlobalConfigInstance.LogonUserInfo != null && GlobalConfigInstance.LogonUserInfo.CurrentUserInfo != null
+                && GlobalConfigInstance.LogonUserInfo.CurrentUserInfo.LogonStatus;
+        }
+
+        // 上次登录并设置了自动登录的用户，没有时为null
+        public static Database.UserInfo GetAutoLogonUser()
+        {
+            string lastUser = Misc.HelperAppSetting.GetSetting<string>(AppSettingKeys.Key_LastLogonUser);
+            if (string.IsNullOrEmpty(lastUser))
+            {
+                return null;
+            }
+            Database.UserInfo user = GlobalConfigInstance.LogonUserInfo.GetUserInfo(lastUser);
+            return (user != null && user.AutoLogon) ? user : null;
+        }
+
+        // 推送通道的地址变化时重新登录，得到认证号和长连接服务器，然后启动长连接
+        public static void LogonToServer()
+        {
+            if (GlobalConfigInstance.LogonUserInfo.CurrentUserInfo == null)
+            {
+                GlobalConfigInstance.LogonUserInfo.CurrentUserInfo = GetAutoLogonUser();
+            }
+            if (GlobalConfigInstance.LogonUserInfo.CurrentUserInfo == null)
+            {
+                return;
+            }
+
+            CertifierIdProcedure.GetCertifierId((_certifierId, ex, svrResponse) =>
+            {
+                if (_certifierId == null || _certifierId.ErrorCode != (int)ErrCodeEnum.Success)
+                {
+                    return;
+                }
+                GlobalConfigInstance.LogonUserInfo.CurrentUserInfo.CertifierId = _certifierId._certifiterID;
+                GlobalConfigInstance.LogonUserInfo.CurrentUserInfo.LogonStatus = true;
+                LongLinkProcedure.StartLongLinkServerce();
+            });
         }
 
         public static void LogOut()

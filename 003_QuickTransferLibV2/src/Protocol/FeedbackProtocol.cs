@@ -5,7 +5,6 @@ using QuickTransferLibV2.Configs;
 using QuickTransferLibV2.Logs;
 using System.Text;
 using System.Runtime.Serialization;
-using JsonSerialized;
 using QuickTransferLibV2.Database;
 
 namespace QuickTransferLibV2.Protocol

@@ -3,10 +3,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 
 using Newtonsoft.Json;
 
@@ -77,6 +73,12 @@ namespace QuickTransferLibV2.Protocol
 
         [DataMember(Name = "Data", IsRequired = true)]
         public Logon_Value _logonValue { get; set; }
+
+        // 作为认证号回应(CertifierIdProcedure)：认证号是SID，服务器没有发送验证码和过期时间
+        public int ErrorCode { get { return _ResualtCode; } }
+        public string _certifiterID { get { return _logonValue == null || _logonValue._registerInfo == null ? null : _logonValue._registerInfo._certigierID; } }
+        public string _verifyCode { get { return null; } }
+        public DateTime _expireTime { get { return default(DateTime); } }
     }
 
     [DataContract]

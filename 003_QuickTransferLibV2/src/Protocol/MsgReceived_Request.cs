@@ -22,7 +22,7 @@ namespace QuickTransferLibV2.Protocol
 
         [DataMember(Name = "Data", IsRequired = true, Order = 3)]
         public ReceiveInfo[] _recInfoList { get; set; }
-        public MsgReceived_Request(ReceiveInfo[] recInfoList)
+        public MsgReceived_Request(params ReceiveInfo[] recInfoList)
         {
             this._recInfoList = recInfoList;
         }

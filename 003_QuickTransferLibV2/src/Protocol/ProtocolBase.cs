@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using System.Windows.Resources;
 using System.Runtime.Serialization.Json;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,10 +16,11 @@ namespace QuickTransferLibV2.Protocol
 	/// <summary>
 	///  当收到服务器回应多个包时调用的函数(该委托函数会在协议线程内运行)
 	/// </summary>
-	public delegate void ProtocolResponseCallback<S>(S respContent, Exception ex, string svrResponse);
+	public delegate void ProtocolResponseCallback<S>(S respContent, Exception ex, string svrResponse = "");
 
 	public class ProtocolBase<T, S>
 	{
+		protected const string SERVER_ADDRESS = ParamConst.ServerIpAddress;
 		protected string m_ServerAddr = string.Empty;		// 不应该在协议中进行比配，应该通过配置类进行比配
 		protected NetHttpInterface m_HttpInterface;
 

@@ -57,6 +57,8 @@ namespace QuickTransferLibV2.Protocol
 
         [DataMember(Name = "DES", IsRequired = false)]
         public string _descriptInfo { get; set; }
+
+        public int ErrorCode { get { return _ResualtCode; } }
     }
 
     public class RegisterProtocol : ProtocolBase<Register_Request, Register_Response>

@@ -1,6 +1,5 @@
 using QuickTransferLibV2.Configs;
 using QuickTransferLibV2.Logs;
-using JsonSerialized;
 using QuickTransferLibV2.Database;
 
 namespace QuickTransferLibV2.Protocol

@@ -3,7 +3,6 @@ using System.Text;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using QuickTransferLibV2.Configs;
-using QuickTransferLibV2.Encryption;
 using QuickTransferLibV2.Logs;
 
 namespace QuickTransferLibV2.Protocol
