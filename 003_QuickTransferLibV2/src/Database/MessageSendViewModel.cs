@@ -74,7 +74,7 @@ namespace QuickTransferLibV2.Database
         {
             BeginInteraction();
             List<MessageContent> items = (from msg in m_DatabaseContent.tab_SendMsgContent
-                                          where msg.SendOrReceive && msg.ImageId == pictureId
+                                          where msg.ImageId == pictureId
                                           select msg).ToList();
             EndInteraction();
 

@@ -55,8 +55,13 @@ namespace System.Windows.Media.Imaging
     {
         public BitmapCreateOptions CreateOptions { get; set; }
 
+        // The whole stream is the image, wherever its position stands.
         public void SetSource(Stream streamSource)
         {
+            if (streamSource.CanSeek)
+            {
+                streamSource.Seek(0, SeekOrigin.Begin);
+            }
             using (SKBitmap bitmap = SKBitmap.Decode(streamSource))
             {
                 if (bitmap == null)
