@@ -9,14 +9,21 @@ using Xunit;
 namespace Tests
 {
     // 003 keeps its state in statics, as the phone app does: it is started once, as the app starts it,
-    // over an isolated store and an address book of its own.
-    public class QuickTransferFixture
+    // over an isolated store and an address book of its own, with the replacement server on this machine.
+    public class QuickTransferFixture : IDisposable
     {
         public const string ConnectionString = "Data Source=isostore:/Database/QuickTransferV2.sdf";
+
+        public readonly TransferServer.TransferServer Server;
 
         public QuickTransferFixture()
         {
             string dir = Directory.CreateTempSubdirectory("quicktransfer").FullName;
+            Server = new TransferServer.TransferServer(new TransferServer.ServerSettings { CertificateFile = Path.Combine(dir, "server.pem") });
+            Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
+            Environment.SetEnvironmentVariable("https_proxy", Server.ProxyUrl);
+            // .NET on Linux reads the trusted roots' file from the native environment
+            setenv("SSL_CERT_FILE", Server.CertificateFile, 1);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dir);
             string contacts = Path.Combine(dir, "contacts.json");
             File.WriteAllText(contacts, "[{\"DisplayName\": \"张三\", \"PhoneNumbers\": [\"13800000001\", \"+8613800000002\"]},"
@@ -26,6 +33,14 @@ namespace Tests
             GlobalConfigInstance.CreateDirectoryStruct();
             InitProcedure.AppInitilition();
             WaitFor(() => HelperContacts.m_ContactsInfoList.Count >= 3);
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern int setenv(string name, string value, int overwrite);
+
+        public void Dispose()
+        {
+            Server.Dispose();
         }
 
         public static void WaitFor(Func<bool> condition)
