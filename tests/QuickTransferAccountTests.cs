@@ -1,7 +1,10 @@
 using System;
+using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
+using Microsoft.Phone.Controls;
 using QuickTransferLibV2.Configs;
-using QuickTransferLibV2.Cryptology;
+using QuickTransferLibV2.Procedure;
 using QuickTransferLibV2.Protocol;
 using Xunit;
 
@@ -24,23 +27,159 @@ namespace Tests
         {
             var done = new TaskCompletionSource<(S, Exception)>();
             start((resp, ex, raw) => done.TrySetResult((resp, ex)));
-            Assert.True(done.Task.Wait(20000), "no callback");
+            Assert.True(done.Task.Wait(30000), "no callback");
             return done.Task.Result;
         }
 
-        [Fact]
-        public void LogonProtocolOverHttps()
+        // A new account through the four protocols; returns its phone number.
+        string NewAccount(string password)
         {
             string phone = "137" + Rnd.Next(10000000, 99999999);
-            Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun());
+            Assert.Equal(0, Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._RegisterInfo);
+            Assert.Equal(0, Run<GetVerifyCode_Response>(cb => new GetVerifyCodeProtocol(phone, 1, cb).ProtocolRun()).resp._ResualtCode);
+            string code = m_Fixture.Server.Accounts.LastVerifyCode(phone);
+            Assert.Equal(0, Run<VerifyCode_Response>(cb => new VerifyCodeProtocol(phone, code, cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Equal(0, Run<SetPassword_Response>(cb => new SetPasswordProtocol(phone, password, cb).ProtocolRun()).resp._ResualtCode);
+            return phone;
+        }
+
+        static string LogonSid(string phone, string password)
+        {
+            Logon_Response logon = Run<Logon_Response>(cb => new LogonProtocol(phone, password, 1, cb).ProtocolRun()).resp;
+            return logon._ResualtCode == 0 ? logon._logonValue._registerInfo._certigierID : null;
+        }
+
+        [Fact]
+        public void NewAccountRegistersAndLogsOn()
+        {
+            string phone = NewAccount("secret1");
+
+            Logon_Response logon = Run<Logon_Response>(cb => new LogonProtocol(phone, "secret1", 1, cb).ProtocolRun()).resp;
+            Assert.Equal(0, logon._ResualtCode);
+            Assert.Equal(m_Fixture.Server.LongLink.Address, logon._logonValue._registerInfo._longLinkAddress);
+            Assert.Equal(phone, m_Fixture.Server.Accounts.SessionPhone(logon._logonValue._registerInfo._certigierID));
+            Assert.Equal(1, Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._RegisterInfo);
+        }
+
+        [Fact]
+        public void LogonProcedureLogsOnStartsTheLongLinkAndLogsOut()
+        {
+            string phone = NewAccount("secret2");
+            var frame = (PhoneApplicationFrame)System.Windows.Application.Current.RootVisual;
+            GlobalConfigInstance.LogonUserInfo.CurrentUserInfo = null;
+
+            LogonProcedure.LogonToQuickTransfer(phone, "secret2");
+            QuickTransferFixture.WaitFor(() => LogonProcedure.IsLogoned() && frame.Source.OriginalString == "/Views/SendPage.xaml");
+            Assert.Equal(phone, m_Fixture.Server.Accounts.SessionPhone(VariableParam.m_CertigierID));
+            Assert.Equal(m_Fixture.Server.LongLink.Address, VariableParam.m_LongLinkServer.ToString());
+            Assert.Contains(new QuickTransferLibV2.Database.DatabaseContent(QuickTransferFixture.ConnectionString).tab_UserInfo, u => u.UserName == phone);
+
+            // the push channel's URI arrives: logon again and open the long link
+            LogonProcedure.LogonToServer();
+            QuickTransferFixture.WaitFor(() => m_Fixture.Server.LongLink.IsConnected(VariableParam.m_CertigierID));
+
+            string before = VariableParam.m_CertigierID;
+            string changed = null;
+            GlobalConfigInstance.LogonUserInfo.CertigierIdChanged = (sender, e) => changed = (string)sender;
+            LogonProcedure.RefreshCertigierID();
+            QuickTransferFixture.WaitFor(() => changed != null);
+            Assert.NotEqual(before, changed);
+            Assert.Equal(phone, m_Fixture.Server.Accounts.SessionPhone(changed));
+
+            GlobalConfigInstance.LogonUserInfo.SetUserAutoLogo(phone, true);
+            Assert.Equal(phone, LogonProcedure.GetAutoLogonUser().UserName);
+
+            Assert.Equal(0, Run<Logout_Response>(cb => new LogoutProtocol(changed, cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Null(m_Fixture.Server.Accounts.SessionPhone(changed));
+            LogonProcedure.LogOut();
+            Assert.False(LogonProcedure.IsLogoned());
+            QuickTransferFixture.WaitFor(() => frame.Source.OriginalString == "/Views/LogonAndregisterPage.xaml");
+        }
+
+        [Fact]
+        public void PasswordsAreChangedAndReset()
+        {
+            string phone = NewAccount("secret3");
+            string sid = LogonSid(phone, "secret3");
+
+            Assert.NotEqual(0, Run<ChangePassword_Response>(cb => new ChangePasswordProtocol(sid, "wrong", "secret4", cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Equal(0, Run<ChangePassword_Response>(cb => new ChangePasswordProtocol(sid, "secret3", "secret4", cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Null(LogonSid(phone, "secret3"));
+            Assert.NotNull(LogonSid(phone, "secret4"));
+
+            Assert.Equal(0, Run<GetPassword_Response>(cb => new GetPasswordProtocol(phone, cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Null(LogonSid(phone, "secret4"));
+            Assert.NotNull(LogonSid(phone, m_Fixture.Server.Accounts.Find(phone).Password));
+        }
+
+        [Fact]
+        public void ProfileIsSetAndReadAndFeedbackKept()
+        {
+            string phone = NewAccount("secret5");
+            string sid = LogonSid(phone, "secret5");
+
+            Assert.Equal(0, Run<SetAccount_Response>(cb => new SetAccountProtocol(sid, 0, "小明", null, "上海", "a@b.example", null, null, "1", cb).ProtocolRun()).resp._ResualtCode);
+            GetUserInfo_Response info = Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol(sid, cb).ProtocolRun()).resp;
+            Assert.Equal("小明", info._nikename);
+            Assert.Equal(phone, info._phoneNumber);
+            Assert.Null(info._headIcon);
+
+            byte[] head = { 0xFF, 0xD8, 0x0A, 0x0A, 0x0D, 0x0A, 0xFF, 0xD9 };
+            using (var file = GlobalConfigInstance.m_IsolatedStorage.CreateFile("/HeadIcon/head.jpg"))
+            {
+                file.Write(head, 0, head.Length);
+            }
+            Assert.Equal(0, Run<SetAccount_Response>(cb => new SetAccountProtocol(sid, 0, null, "/HeadIcon/head.jpg", cb).ProtocolRun()).resp._ResualtCode);
+            info = Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol(sid, cb).ProtocolRun()).resp;
+            Assert.Equal("小明", info._nikename);
+            Assert.Equal(head, new WebClient().DownloadData(info._headIcon));
+
+            Assert.Equal(0, Run<Feedback_Response>(cb => new FeedbackProtocol(sid, "很好用", cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Equal("很好用", m_Fixture.Server.Accounts.Find(phone).Feedback.Single());
+        }
+
+        [Fact]
+        public void WrongInputsAreRefused()
+        {
+            string phone = NewAccount("secret6");
+            Assert.Null(LogonSid(phone, "wrong-password"));
             Run<GetVerifyCode_Response>(cb => new GetVerifyCodeProtocol(phone, 1, cb).ProtocolRun());
-            Run<VerifyCode_Response>(cb => new VerifyCodeProtocol(phone, m_Fixture.Server.Accounts.LastVerifyCode(phone), cb).ProtocolRun());
-            var set = Run<SetPassword_Response>(cb => new SetPasswordProtocol(phone, "secret1", cb).ProtocolRun());
-            Assert.Equal(0, set.resp._ResualtCode);
-            var logon = Run<Logon_Response>(cb => new LogonProtocol(phone, "secret1", 1, cb).ProtocolRun());
-            Assert.Null(logon.ex);
-            Assert.Equal(0, logon.resp._ResualtCode);
-            Assert.Equal(m_Fixture.Server.LongLink.Address, logon.resp._logonValue._registerInfo._longLinkAddress);
+            string wrongCode = ((int.Parse(m_Fixture.Server.Accounts.LastVerifyCode(phone)) + 1) % 10000).ToString("D4");
+            Assert.NotEqual(0, Run<VerifyCode_Response>(cb => new VerifyCodeProtocol(phone, wrongCode, cb).ProtocolRun()).resp._ResualtCode);
+            Assert.NotEqual(0, Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol("UNKNOWN", cb).ProtocolRun()).resp._ResualtCode);
+
+            var config = GlobalConfigInstance.AdminConfigViewModel.AllAdminConfigInfo;
+            string key = config.SecurityKey;
+            config.SecurityKey = "another key";
+            try
+            {
+                Assert.NotEqual(0, Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._ResualtCode);
+            }
+            finally
+            {
+                config.SecurityKey = key;
+            }
+        }
+
+        [Fact]
+        public void WithoutTheServerTheCallbackGetsNullAndTheException()
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            try
+            {
+                var result = Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol("ANY", cb).ProtocolRun());
+                Assert.Null(result.resp);
+                Assert.NotNull(result.ex);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
         }
     }
 }

@@ -27,7 +27,8 @@ namespace TransferServer
         readonly LongLink m_LongLink;
         readonly Dictionary<string, Account> m_Accounts = new Dictionary<string, Account>();
         readonly Dictionary<string, string> m_VerifyCodes = new Dictionary<string, string>();
-        readonly Dictionary<string, string> m_Sessions = new Dictionary<string, string>();
+        // session id -> phone and the push channel (STK) of the device that logged on
+        readonly Dictionary<string, (string Phone, string Device)> m_Sessions = new Dictionary<string, (string Phone, string Device)>();
         readonly Random m_Random = new Random();
 
         // Files served by GET, by path.
@@ -70,8 +71,8 @@ namespace TransferServer
         {
             lock (m_Accounts)
             {
-                string phone;
-                return m_Sessions.TryGetValue(sid ?? "", out phone) ? phone : null;
+                (string Phone, string Device) session;
+                return m_Sessions.TryGetValue(sid ?? "", out session) ? session.Phone : null;
             }
         }
 
@@ -109,7 +110,9 @@ namespace TransferServer
         {
             if (!IsSigned(request))
             {
-                return Answer(request, 2, "MD does not match");
+                JsonObject refused = Answer(request, 2, "MD does not match");
+                refused["REG"] = 0;
+                return refused;
             }
             lock (m_Accounts)
             {
@@ -187,14 +190,15 @@ namespace TransferServer
                 return answer;
             }
             string sid = Guid.NewGuid().ToString("N").ToUpperInvariant();
-            List<string> earlier;
+            string device = (string)request["STK"];
+            List<string> elsewhere;
             lock (m_Accounts)
             {
-                earlier = m_Sessions.Where(s => s.Value == account.Phone).Select(s => s.Key).ToList();
-                m_Sessions[sid] = account.Phone;
-                account.PushChannel = (string)request["STK"];
+                elsewhere = m_Sessions.Where(s => s.Value.Phone == account.Phone && s.Value.Device != device).Select(s => s.Key).ToList();
+                m_Sessions[sid] = (account.Phone, device);
+                account.PushChannel = device;
             }
-            m_LongLink.LoggedOnElsewhere(earlier);
+            m_LongLink.LoggedOnElsewhere(elsewhere);
             answer = Answer(request, 0);
             answer["Data"] = new JsonArray(new JsonObject { ["RT"] = 0, ["RC"] = 0, ["SID"] = sid, ["CIP"] = m_LongLink.Address });
             return answer;

@@ -35,7 +35,7 @@ namespace TransferServer
             get { return m_Ip + ":" + ((IPEndPoint)m_Listener.LocalEndpoint).Port; }
         }
 
-        // The session ids whose long link is connected and verified.
+        // Whether the session's long link is connected and verified.
         public bool IsConnected(string sid)
         {
             lock (m_Connections)
@@ -167,7 +167,7 @@ namespace TransferServer
             }
         }
 
-        // A second logon of the same account: the earlier sessions' devices are told (PushLogonOut).
+        // A logon of the same account on another device: the earlier sessions' devices are told (PushLogonOut).
         public void LoggedOnElsewhere(List<string> earlierSessions)
         {
             foreach (string sid in earlierSessions)
