@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Threading.Tasks;
 using Microsoft.Phone.Controls;
 using QuickTransferLibV2.Configs;
 using QuickTransferLibV2.Procedure;
@@ -15,56 +14,34 @@ namespace Tests
     public class QuickTransferAccountTests
     {
         readonly QuickTransferFixture m_Fixture;
-        static readonly Random Rnd = new Random();
 
         public QuickTransferAccountTests(QuickTransferFixture fixture)
         {
             m_Fixture = fixture;
         }
 
-        // Runs a protocol and waits for its callback.
-        static (S resp, Exception ex) Run<S>(Action<ProtocolResponseCallback<S>> start)
-        {
-            var done = new TaskCompletionSource<(S, Exception)>();
-            start((resp, ex, raw) => done.TrySetResult((resp, ex)));
-            Assert.True(done.Task.Wait(30000), "no callback");
-            return done.Task.Result;
-        }
-
-        // A new account through the four protocols; returns its phone number.
-        string NewAccount(string password)
-        {
-            string phone = "137" + Rnd.Next(10000000, 99999999);
-            Assert.Equal(0, Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._RegisterInfo);
-            Assert.Equal(0, Run<GetVerifyCode_Response>(cb => new GetVerifyCodeProtocol(phone, 1, cb).ProtocolRun()).resp._ResualtCode);
-            string code = m_Fixture.Server.Accounts.LastVerifyCode(phone);
-            Assert.Equal(0, Run<VerifyCode_Response>(cb => new VerifyCodeProtocol(phone, code, cb).ProtocolRun()).resp._ResualtCode);
-            Assert.Equal(0, Run<SetPassword_Response>(cb => new SetPasswordProtocol(phone, password, cb).ProtocolRun()).resp._ResualtCode);
-            return phone;
-        }
-
         static string LogonSid(string phone, string password)
         {
-            Logon_Response logon = Run<Logon_Response>(cb => new LogonProtocol(phone, password, 1, cb).ProtocolRun()).resp;
+            Logon_Response logon = QuickTransferFixture.Run<Logon_Response>(cb => new LogonProtocol(phone, password, 1, cb).ProtocolRun()).resp;
             return logon._ResualtCode == 0 ? logon._logonValue._registerInfo._certigierID : null;
         }
 
         [Fact]
         public void NewAccountRegistersAndLogsOn()
         {
-            string phone = NewAccount("secret1");
+            string phone = m_Fixture.NewAccount("secret1");
 
-            Logon_Response logon = Run<Logon_Response>(cb => new LogonProtocol(phone, "secret1", 1, cb).ProtocolRun()).resp;
+            Logon_Response logon = QuickTransferFixture.Run<Logon_Response>(cb => new LogonProtocol(phone, "secret1", 1, cb).ProtocolRun()).resp;
             Assert.Equal(0, logon._ResualtCode);
             Assert.Equal(m_Fixture.Server.LongLink.Address, logon._logonValue._registerInfo._longLinkAddress);
             Assert.Equal(phone, m_Fixture.Server.Accounts.SessionPhone(logon._logonValue._registerInfo._certigierID));
-            Assert.Equal(1, Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._RegisterInfo);
+            Assert.Equal(1, QuickTransferFixture.Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._RegisterInfo);
         }
 
         [Fact]
         public void LogonProcedureLogsOnStartsTheLongLinkAndLogsOut()
         {
-            string phone = NewAccount("secret2");
+            string phone = m_Fixture.NewAccount("secret2");
             var frame = (PhoneApplicationFrame)System.Windows.Application.Current.RootVisual;
             GlobalConfigInstance.LogonUserInfo.CurrentUserInfo = null;
 
@@ -74,9 +51,7 @@ namespace Tests
             Assert.Equal(m_Fixture.Server.LongLink.Address, VariableParam.m_LongLinkServer.ToString());
             Assert.Contains(new QuickTransferLibV2.Database.DatabaseContent(QuickTransferFixture.ConnectionString).tab_UserInfo, u => u.UserName == phone);
 
-            // the push channel's URI arrives: logon again and open the long link
-            LogonProcedure.LogonToServer();
-            QuickTransferFixture.WaitFor(() => m_Fixture.Server.LongLink.IsConnected(VariableParam.m_CertigierID));
+            m_Fixture.OpenLongLink();
 
             string before = VariableParam.m_CertigierID;
             string changed = null;
@@ -89,7 +64,7 @@ namespace Tests
             GlobalConfigInstance.LogonUserInfo.SetUserAutoLogo(phone, true);
             Assert.Equal(phone, LogonProcedure.GetAutoLogonUser().UserName);
 
-            Assert.Equal(0, Run<Logout_Response>(cb => new LogoutProtocol(changed, cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Equal(0, QuickTransferFixture.Run<Logout_Response>(cb => new LogoutProtocol(changed, cb).ProtocolRun()).resp._ResualtCode);
             Assert.Null(m_Fixture.Server.Accounts.SessionPhone(changed));
             LogonProcedure.LogOut();
             Assert.False(LogonProcedure.IsLogoned());
@@ -99,15 +74,15 @@ namespace Tests
         [Fact]
         public void PasswordsAreChangedAndReset()
         {
-            string phone = NewAccount("secret3");
+            string phone = m_Fixture.NewAccount("secret3");
             string sid = LogonSid(phone, "secret3");
 
-            Assert.NotEqual(0, Run<ChangePassword_Response>(cb => new ChangePasswordProtocol(sid, "wrong", "secret4", cb).ProtocolRun()).resp._ResualtCode);
-            Assert.Equal(0, Run<ChangePassword_Response>(cb => new ChangePasswordProtocol(sid, "secret3", "secret4", cb).ProtocolRun()).resp._ResualtCode);
+            Assert.NotEqual(0, QuickTransferFixture.Run<ChangePassword_Response>(cb => new ChangePasswordProtocol(sid, "wrong", "secret4", cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Equal(0, QuickTransferFixture.Run<ChangePassword_Response>(cb => new ChangePasswordProtocol(sid, "secret3", "secret4", cb).ProtocolRun()).resp._ResualtCode);
             Assert.Null(LogonSid(phone, "secret3"));
             Assert.NotNull(LogonSid(phone, "secret4"));
 
-            Assert.Equal(0, Run<GetPassword_Response>(cb => new GetPasswordProtocol(phone, cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Equal(0, QuickTransferFixture.Run<GetPassword_Response>(cb => new GetPasswordProtocol(phone, cb).ProtocolRun()).resp._ResualtCode);
             Assert.Null(LogonSid(phone, "secret4"));
             Assert.NotNull(LogonSid(phone, m_Fixture.Server.Accounts.Find(phone).Password));
         }
@@ -115,11 +90,11 @@ namespace Tests
         [Fact]
         public void ProfileIsSetAndReadAndFeedbackKept()
         {
-            string phone = NewAccount("secret5");
+            string phone = m_Fixture.NewAccount("secret5");
             string sid = LogonSid(phone, "secret5");
 
-            Assert.Equal(0, Run<SetAccount_Response>(cb => new SetAccountProtocol(sid, 0, "小明", null, "上海", "a@b.example", null, null, "1", cb).ProtocolRun()).resp._ResualtCode);
-            GetUserInfo_Response info = Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol(sid, cb).ProtocolRun()).resp;
+            Assert.Equal(0, QuickTransferFixture.Run<SetAccount_Response>(cb => new SetAccountProtocol(sid, 0, "小明", null, "上海", "a@b.example", null, null, "1", cb).ProtocolRun()).resp._ResualtCode);
+            GetUserInfo_Response info = QuickTransferFixture.Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol(sid, cb).ProtocolRun()).resp;
             Assert.Equal("小明", info._nikename);
             Assert.Equal(phone, info._phoneNumber);
             Assert.Null(info._headIcon);
@@ -129,31 +104,31 @@ namespace Tests
             {
                 file.Write(head, 0, head.Length);
             }
-            Assert.Equal(0, Run<SetAccount_Response>(cb => new SetAccountProtocol(sid, 0, null, "/HeadIcon/head.jpg", cb).ProtocolRun()).resp._ResualtCode);
-            info = Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol(sid, cb).ProtocolRun()).resp;
+            Assert.Equal(0, QuickTransferFixture.Run<SetAccount_Response>(cb => new SetAccountProtocol(sid, 0, null, "/HeadIcon/head.jpg", cb).ProtocolRun()).resp._ResualtCode);
+            info = QuickTransferFixture.Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol(sid, cb).ProtocolRun()).resp;
             Assert.Equal("小明", info._nikename);
             Assert.Equal(head, new WebClient().DownloadData(info._headIcon));
 
-            Assert.Equal(0, Run<Feedback_Response>(cb => new FeedbackProtocol(sid, "很好用", cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Equal(0, QuickTransferFixture.Run<Feedback_Response>(cb => new FeedbackProtocol(sid, "很好用", cb).ProtocolRun()).resp._ResualtCode);
             Assert.Equal("很好用", m_Fixture.Server.Accounts.Find(phone).Feedback.Single());
         }
 
         [Fact]
         public void WrongInputsAreRefused()
         {
-            string phone = NewAccount("secret6");
+            string phone = m_Fixture.NewAccount("secret6");
             Assert.Null(LogonSid(phone, "wrong-password"));
-            Run<GetVerifyCode_Response>(cb => new GetVerifyCodeProtocol(phone, 1, cb).ProtocolRun());
+            QuickTransferFixture.Run<GetVerifyCode_Response>(cb => new GetVerifyCodeProtocol(phone, 1, cb).ProtocolRun());
             string wrongCode = ((int.Parse(m_Fixture.Server.Accounts.LastVerifyCode(phone)) + 1) % 10000).ToString("D4");
-            Assert.NotEqual(0, Run<VerifyCode_Response>(cb => new VerifyCodeProtocol(phone, wrongCode, cb).ProtocolRun()).resp._ResualtCode);
-            Assert.NotEqual(0, Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol("UNKNOWN", cb).ProtocolRun()).resp._ResualtCode);
+            Assert.NotEqual(0, QuickTransferFixture.Run<VerifyCode_Response>(cb => new VerifyCodeProtocol(phone, wrongCode, cb).ProtocolRun()).resp._ResualtCode);
+            Assert.NotEqual(0, QuickTransferFixture.Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol("UNKNOWN", cb).ProtocolRun()).resp._ResualtCode);
 
             var config = GlobalConfigInstance.AdminConfigViewModel.AllAdminConfigInfo;
             string key = config.SecurityKey;
             config.SecurityKey = "another key";
             try
             {
-                Assert.NotEqual(0, Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._ResualtCode);
+                Assert.NotEqual(0, QuickTransferFixture.Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._ResualtCode);
             }
             finally
             {
@@ -172,7 +147,7 @@ namespace Tests
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
             try
             {
-                var result = Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol("ANY", cb).ProtocolRun());
+                var result = QuickTransferFixture.Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol("ANY", cb).ProtocolRun());
                 Assert.Null(result.resp);
                 Assert.NotNull(result.ex);
             }

@@ -4,6 +4,7 @@ using System.Threading;
 using QuickTransferLibV2.Configs;
 using QuickTransferLibV2.Misc;
 using QuickTransferLibV2.Procedure;
+using QuickTransferLibV2.Protocol;
 using Xunit;
 
 namespace Tests
@@ -43,9 +44,41 @@ namespace Tests
             Server.Dispose();
         }
 
-        public static void WaitFor(Func<bool> condition)
+        // Runs a protocol and waits for its callback.
+        public static (S resp, Exception ex) Run<S>(Action<QuickTransferLibV2.Protocol.ProtocolResponseCallback<S>> start)
         {
-            for (int i = 0; i < 100 && !condition(); i++)
+            var done = new System.Threading.Tasks.TaskCompletionSource<(S, Exception)>();
+            start((resp, ex, raw) => done.TrySetResult((resp, ex)));
+            Assert.True(done.Task.Wait(30000), "no callback");
+            return done.Task.Result;
+        }
+
+        // A new account through the four protocols; returns its phone number.
+        public string NewAccount(string password)
+        {
+            string phone = "137" + Random.Shared.Next(10000000, 99999999);
+            Assert.Equal(0, Run<Register_Response>(cb => new RegisterProtocol(phone, 1, cb).ProtocolRun()).resp._RegisterInfo);
+            Assert.Equal(0, Run<GetVerifyCode_Response>(cb => new GetVerifyCodeProtocol(phone, 1, cb).ProtocolRun()).resp._ResualtCode);
+            string code = Server.Accounts.LastVerifyCode(phone);
+            Assert.Equal(0, Run<VerifyCode_Response>(cb => new VerifyCodeProtocol(phone, code, cb).ProtocolRun()).resp._ResualtCode);
+            Assert.Equal(0, Run<SetPassword_Response>(cb => new SetPasswordProtocol(phone, password, cb).ProtocolRun()).resp._ResualtCode);
+            return phone;
+        }
+
+        // What the push channel's URI does: logon again and open the long link. The long link of an earlier user
+        // in this process is verified again for this one.
+        public void OpenLongLink()
+        {
+            string first = VariableParam.m_CertigierID;
+            LogonProcedure.LogonToServer();
+            WaitFor(() => VariableParam.m_CertigierID != first);
+            LongLinkProcedure.CloseReceiveConnect();
+            WaitFor(() => Server.LongLink.IsConnected(VariableParam.m_CertigierID), 10);
+        }
+
+        public static void WaitFor(Func<bool> condition, int seconds = 5)
+        {
+            for (int i = 0; i < seconds * 20 && !condition(); i++)
             {
                 Thread.Sleep(50);
             }

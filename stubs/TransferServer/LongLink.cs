@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -20,6 +21,11 @@ namespace TransferServer
         volatile bool m_Stopped;
 
         public Accounts Accounts;
+        public Pictures Pictures;
+
+        // pushes waiting for their MI to come back, by MI: the phone they are for and the message
+        readonly Dictionary<int, (string Phone, JsonObject Message)> m_Unacknowledged = new Dictionary<int, (string Phone, JsonObject Message)>();
+        int m_LastMessageId;
 
         public LongLink(string ip, int port)
         {
@@ -118,7 +124,16 @@ namespace TransferServer
             {
                 return null;    // the heartbeat (0x0B) and anything else that is not JSON
             }
-            if ((int?)json["FID"] == 25)
+            int? fid = (int?)json["FID"];
+            if (fid == null && json["MI"] != null)
+            {
+                lock (m_Unacknowledged)
+                {
+                    m_Unacknowledged.Remove((int)json["MI"]);
+                }
+                return null;
+            }
+            if (fid == 25)
             {
                 string sid = (string)json["SID"];
                 bool known = Accounts.SessionPhone(sid) != null;
@@ -131,9 +146,112 @@ namespace TransferServer
                 {
                     m_Connections[sid] = stream;
                 }
+                ResendUnacknowledged(Accounts.SessionPhone(sid));
                 return sid;
             }
+
+            string phone = SessionOf(stream);
+            if (phone == null)
+            {
+                return null;
+            }
+            if (fid == 13)
+            {
+                Picture picture = Pictures.Find((long)json["PID"]);
+                if (picture == null || picture.Sender != phone)
+                {
+                    return null;
+                }
+                if (!Pictures.Complete(picture))
+                {
+                    PushToPhone(phone, new JsonObject { ["FID"] = 34, ["PID"] = picture.Id, ["URL"] = Pictures.ImageUrl(picture.Id), ["DES"] = "not an image" });
+                    return null;
+                }
+                foreach (string receiver in picture.Receivers)
+                {
+                    if (Accounts.Find(receiver)?.Password != null)
+                    {
+                        PushToPhone(receiver, Pictures.NewMessage(picture));
+                    }
+                }
+            }
+            else if (fid == 17 || fid == 19)
+            {
+                // a receiver got (17) or read (19) pictures: their senders are told (18, 20)
+                foreach (JsonNode item in json["Data"]?.AsArray() ?? new JsonArray())
+                {
+                    Picture picture = Pictures.Find((long)item["PID"]);
+                    if (picture != null && picture.Receivers.Contains(phone))
+                    {
+                        var receipt = new JsonObject { ["SSN"] = picture.SendIndex, ["PID"] = picture.Id, ["PN"] = phone };
+                        PushToPhone(picture.Sender, new JsonObject { ["FID"] = fid + 1, ["Data"] = new JsonArray(receipt) });
+                    }
+                }
+            }
             return null;
+        }
+
+        // The phone whose verified session this connection is, or null.
+        string SessionOf(NetworkStream stream)
+        {
+            lock (m_Connections)
+            {
+                foreach (KeyValuePair<string, NetworkStream> connection in m_Connections)
+                {
+                    if (connection.Value == stream)
+                    {
+                        return Accounts.SessionPhone(connection.Key);
+                    }
+                }
+            }
+            return null;
+        }
+
+        // Pushes a message with a new MI to every connected session of the phone; it is sent again when the
+        // phone connects, until its MI comes back.
+        void PushToPhone(string phone, JsonObject message)
+        {
+            lock (m_Unacknowledged)
+            {
+                message["MI"] = ++m_LastMessageId;
+                m_Unacknowledged[m_LastMessageId] = (phone, message);
+            }
+            SendToPhone(phone, message);
+        }
+
+        void SendToPhone(string phone, JsonObject message)
+        {
+            List<string> sessions;
+            lock (m_Connections)
+            {
+                sessions = new List<string>(m_Connections.Keys);
+            }
+            foreach (string sid in sessions)
+            {
+                if (Accounts.SessionPhone(sid) == phone)
+                {
+                    Push(sid, message);
+                }
+            }
+        }
+
+        void ResendUnacknowledged(string phone)
+        {
+            List<JsonObject> waiting = new List<JsonObject>();
+            lock (m_Unacknowledged)
+            {
+                foreach ((string Phone, JsonObject Message) item in m_Unacknowledged.Values)
+                {
+                    if (item.Phone == phone)
+                    {
+                        waiting.Add(item.Message);
+                    }
+                }
+            }
+            foreach (JsonObject message in waiting)
+            {
+                SendToPhone(phone, message);
+            }
         }
 
         // Pushes a message to the session's long link; false when it is not connected.
@@ -152,7 +270,11 @@ namespace TransferServer
 
         static bool Send(NetworkStream stream, JsonObject message)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(message.ToJsonString() + "\0");
+            byte[] bytes;
+            lock (message)
+            {
+                bytes = Encoding.UTF8.GetBytes(message.ToJsonString() + "\0");
+            }
             try
             {
                 lock (stream)

@@ -48,6 +48,7 @@ namespace TransferServer
         volatile bool m_Stopped;
 
         public readonly Accounts Accounts;
+        public readonly Pictures Pictures;
         public readonly LongLink LongLink;
 
         public TransferServer(ServerSettings settings)
@@ -59,7 +60,10 @@ namespace TransferServer
             LongLink = new LongLink(settings.LongLinkIp, settings.LongLinkPort);
             Accounts = new Accounts(settings, LongLink);
             Accounts.AddRoutes(m_Routes);
+            Pictures = new Pictures(Accounts);
+            Pictures.AddRoutes(m_Routes);
             LongLink.Accounts = Accounts;
+            LongLink.Pictures = Pictures;
             new Thread(AcceptLoop) { IsBackground = true, Name = "proxy" }.Start();
         }
 
@@ -159,9 +163,9 @@ namespace TransferServer
             byte[] file;
             if (request.Method == "GET" && Accounts.Files.TryGetValue(request.Path, out file))
             {
-                return new HttpResponse { ContentType = "image/jpeg", Body = file };
+                return Pictures.Content(file, request);
             }
-            return HttpResponse.NotFound();
+            return Pictures.Transfer(request) ?? HttpResponse.NotFound();
         }
 
         public void Dispose()

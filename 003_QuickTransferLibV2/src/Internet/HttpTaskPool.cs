@@ -22,7 +22,7 @@ namespace QuickTransferLibV2.Internet
             if (!queryColl.Any())
             {
                 HttpTransferTask httpTask = new HttpTransferTask(taskType, serverURL, isolatedPaht, contentId, 
-                    onProgressChanged, onWorkComleted);
+                    onProgressChanged, onWorkComleted + OnTaskComleted);
                 m_TaskCollection.Add(httpTask);
             }
 
@@ -51,12 +51,8 @@ namespace QuickTransferLibV2.Internet
 
         private static void OnTaskComleted(Object sender, RunWorkerCompletedEventArgs e)
         {
+            // 任务已经先调用了调用者的回调
             HttpTransferTask httpTask = sender as HttpTransferTask;
-            if (httpTask.WorkComleted != null)
-            {
-                httpTask.WorkComleted(sender, e);
-            }
-
             m_TaskCollection.Remove(httpTask);
             HttpTaskPool.SheduleTask();
         }

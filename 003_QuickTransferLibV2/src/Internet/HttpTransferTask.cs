@@ -213,7 +213,7 @@ namespace QuickTransferLibV2.Internet
                                         }
                                         while (readedData < response.ContentLength);
 
-                                        Logger.LoggerToFile(LOGGER_LEVEL.INFORMATION, "Download:{0} bytes, total:{1} bytes", totalReaded, readStream.Length);
+                                        Logger.LoggerToFile(LOGGER_LEVEL.INFORMATION, "Download:{0} bytes, total:{1} bytes", totalReaded, writeStream.Length);
                                         writeStream.Flush();
                                         writeStream.Close();
                                         FinishTask();

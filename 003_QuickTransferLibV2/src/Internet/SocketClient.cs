@@ -37,7 +37,7 @@ namespace QuickTransferLibV2.Internet
 
                 // Inline event handler for the Completed event.
                 // Note: This event handler was implemented inline in order to make this method self-contained.
-                socketEventArg.Completed += (s, e) =>
+                EventHandler<SocketAsyncEventArgs> onCompleted = (s, e) =>
                 {
                     _socket.NoDelay = true;
                     socketError = e.SocketError;
@@ -45,9 +45,10 @@ namespace QuickTransferLibV2.Internet
                     // Signal that the request is complete, unblocking the UI thread
                     _clientDone.Set();
                 };
+                socketEventArg.Completed += onCompleted;
 
                 // Make an asynchronous Connect request over the socket
-                _socket.ConnectAsync(socketEventArg);
+                if (!_socket.ConnectAsync(socketEventArg)) onCompleted(_socket, socketEventArg);
 
                 // Block the UI thread for a maximum of TIMEOUT_MILLISECONDS milliseconds.
                 // If no response comes back within this time then proceed
@@ -78,13 +79,14 @@ namespace QuickTransferLibV2.Internet
 
                         // Inline event handler for the Completed event.
                         // Note: This event handler was implemented inline in order to make this method self-contained.
-                        socketEventArg.Completed += (s, e) =>
+                        EventHandler<SocketAsyncEventArgs> onCompleted = (s, e) =>
                         {
                             socketError = e.SocketError;
 
                             // Signal that the request is complete, unblocking the UI thread
                             _clientDone.Set();
                         };
+                        socketEventArg.Completed += onCompleted;
 
                         // Sets the state of the event to nonsignaled, causing threads to block
                         _clientDone.Reset();
@@ -93,7 +95,7 @@ namespace QuickTransferLibV2.Internet
                         socketEventArg.SetBuffer(data, 0, data.Length);
 
                         // Sends the data asynchronously to the host using the SendAsync method
-                        _socket.SendAsync(socketEventArg);
+                        if (!_socket.SendAsync(socketEventArg)) onCompleted(_socket, socketEventArg);
 
                         // Block the UI thread for a maximum of TIMEOUT_MILLISECONDS milliseconds.
                         // If no response comes back within this time then proceed.
@@ -139,7 +141,7 @@ namespace QuickTransferLibV2.Internet
 
                         // Inline event handler for the Completed event.
                         // Note: This event handler was implemented inline in order to make this method self-contained.
-                        socketEventArg.Completed += (s, e) =>
+                        EventHandler<SocketAsyncEventArgs> onCompleted = (s, e) =>
                         {
                             if (e.SocketError == SocketError.Success)
                             {
@@ -160,12 +162,13 @@ namespace QuickTransferLibV2.Internet
                             // Signal that the request is complete, unblocking the UI thread
                             m_ReceiveClient.Set();
                         };
+                        socketEventArg.Completed += onCompleted;
 
                         // Sets the state of the event to nonsignaled, causing threads to block
                         m_ReceiveClient.Reset();
 
                         // Receives data asynchronously from a remote host using the ReceiveAsync method
-                        _socket.ReceiveAsync(socketEventArg);
+                        if (!_socket.ReceiveAsync(socketEventArg)) onCompleted(_socket, socketEventArg);
 
                         if (bWaitForever == true)
                         {

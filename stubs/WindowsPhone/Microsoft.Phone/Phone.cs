@@ -30,7 +30,8 @@ namespace Microsoft.Phone.Info
 {
     public static class DeviceExtendedProperties
     {
-        // "DeviceUniqueId": 20 bytes that stay the same on one machine.
+        // "DeviceUniqueId": 20 bytes that stay the same for one machine and one application data folder
+        // (where the isolated store lives), so that two app installs on one machine are two phones.
         public static object GetValue(string propertyName)
         {
             if (propertyName != "DeviceUniqueId")
@@ -38,7 +39,7 @@ namespace Microsoft.Phone.Info
                 throw new ArgumentOutOfRangeException("propertyName");
             }
             string machineId = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
-            return SHA1.HashData(Encoding.UTF8.GetBytes(machineId));
+            return SHA1.HashData(Encoding.UTF8.GetBytes(machineId + Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)));
         }
     }
 

@@ -281,6 +281,9 @@ namespace System.Data.Linq
 
     public class DataContext : IDisposable
     {
+        // the contexts of one process share the database files: one reads or writes them at a time
+        static readonly object m_FileLock = new object();
+
         readonly string m_FilePath;
         readonly Dictionary<string, ITable> m_Tables = new Dictionary<string, ITable>();
         readonly ChangeConflictCollection m_ChangeConflicts = new ChangeConflictCollection();
@@ -388,6 +391,7 @@ namespace System.Data.Linq
             }
             var database = new JsonObject { ["SchemaVersion"] = m_SchemaVersion, ["Tables"] = tables };
 
+            lock (m_FileLock)
             using (IsolatedStorageFile store = Store())
             {
                 string directory = Path.GetDirectoryName(m_FilePath);
@@ -405,6 +409,7 @@ namespace System.Data.Linq
         void Load()
         {
             JsonNode database;
+            lock (m_FileLock)
             using (IsolatedStorageFile store = Store())
             using (var reader = new StreamReader(store.OpenFile(m_FilePath, FileMode.Open, FileAccess.Read)))
             {
