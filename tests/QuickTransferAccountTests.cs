@@ -20,12 +20,6 @@ namespace Tests
             m_Fixture = fixture;
         }
 
-        static string LogonSid(string phone, string password)
-        {
-            Logon_Response logon = QuickTransferFixture.Run<Logon_Response>(cb => new LogonProtocol(phone, password, 1, cb).ProtocolRun()).resp;
-            return logon._ResualtCode == 0 ? logon._logonValue._registerInfo._certigierID : null;
-        }
-
         [Fact]
         public void NewAccountRegistersAndLogsOn()
         {
@@ -75,23 +69,23 @@ namespace Tests
         public void PasswordsAreChangedAndReset()
         {
             string phone = m_Fixture.NewAccount("secret3");
-            string sid = LogonSid(phone, "secret3");
+            string sid = QuickTransferFixture.LogonSid(phone, "secret3");
 
             Assert.NotEqual(0, QuickTransferFixture.Run<ChangePassword_Response>(cb => new ChangePasswordProtocol(sid, "wrong", "secret4", cb).ProtocolRun()).resp._ResualtCode);
             Assert.Equal(0, QuickTransferFixture.Run<ChangePassword_Response>(cb => new ChangePasswordProtocol(sid, "secret3", "secret4", cb).ProtocolRun()).resp._ResualtCode);
-            Assert.Null(LogonSid(phone, "secret3"));
-            Assert.NotNull(LogonSid(phone, "secret4"));
+            Assert.Null(QuickTransferFixture.LogonSid(phone, "secret3"));
+            Assert.NotNull(QuickTransferFixture.LogonSid(phone, "secret4"));
 
             Assert.Equal(0, QuickTransferFixture.Run<GetPassword_Response>(cb => new GetPasswordProtocol(phone, cb).ProtocolRun()).resp._ResualtCode);
-            Assert.Null(LogonSid(phone, "secret4"));
-            Assert.NotNull(LogonSid(phone, m_Fixture.Server.Accounts.Find(phone).Password));
+            Assert.Null(QuickTransferFixture.LogonSid(phone, "secret4"));
+            Assert.NotNull(QuickTransferFixture.LogonSid(phone, m_Fixture.Server.Accounts.Find(phone).Password));
         }
 
         [Fact]
         public void ProfileIsSetAndReadAndFeedbackKept()
         {
             string phone = m_Fixture.NewAccount("secret5");
-            string sid = LogonSid(phone, "secret5");
+            string sid = QuickTransferFixture.LogonSid(phone, "secret5");
 
             Assert.Equal(0, QuickTransferFixture.Run<SetAccount_Response>(cb => new SetAccountProtocol(sid, 0, "小明", null, "上海", "a@b.example", null, null, "1", cb).ProtocolRun()).resp._ResualtCode);
             GetUserInfo_Response info = QuickTransferFixture.Run<GetUserInfo_Response>(cb => new GetUserInfoProtocol(sid, cb).ProtocolRun()).resp;
@@ -117,7 +111,7 @@ namespace Tests
         public void WrongInputsAreRefused()
         {
             string phone = m_Fixture.NewAccount("secret6");
-            Assert.Null(LogonSid(phone, "wrong-password"));
+            Assert.Null(QuickTransferFixture.LogonSid(phone, "wrong-password"));
             QuickTransferFixture.Run<GetVerifyCode_Response>(cb => new GetVerifyCodeProtocol(phone, 1, cb).ProtocolRun());
             string wrongCode = ((int.Parse(m_Fixture.Server.Accounts.LastVerifyCode(phone)) + 1) % 10000).ToString("D4");
             Assert.NotEqual(0, QuickTransferFixture.Run<VerifyCode_Response>(cb => new VerifyCodeProtocol(phone, wrongCode, cb).ProtocolRun()).resp._ResualtCode);

@@ -65,6 +65,13 @@ namespace Tests
             return phone;
         }
 
+        // The session id of a logon, or null when it is refused.
+        public static string LogonSid(string phone, string password)
+        {
+            Logon_Response logon = Run<Logon_Response>(cb => new LogonProtocol(phone, password, 1, cb).ProtocolRun()).resp;
+            return logon._ResualtCode == 0 ? logon._logonValue._registerInfo._certigierID : null;
+        }
+
         // What the push channel's URI does: logon again and open the long link. The long link of an earlier user
         // in this process is verified again for this one.
         public void OpenLongLink()

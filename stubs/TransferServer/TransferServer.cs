@@ -49,6 +49,7 @@ namespace TransferServer
 
         public readonly Accounts Accounts;
         public readonly Pictures Pictures;
+        public readonly Club Club;
         public readonly LongLink LongLink;
 
         public TransferServer(ServerSettings settings)
@@ -62,6 +63,8 @@ namespace TransferServer
             Accounts.AddRoutes(m_Routes);
             Pictures = new Pictures(Accounts);
             Pictures.AddRoutes(m_Routes);
+            Club = new Club(Accounts, Path.Combine(AppContext.BaseDirectory, "data"));
+            Club.AddRoutes(m_Routes);
             LongLink.Accounts = Accounts;
             LongLink.Pictures = Pictures;
             new Thread(AcceptLoop) { IsBackground = true, Name = "proxy" }.Start();
@@ -165,7 +168,7 @@ namespace TransferServer
             {
                 return Pictures.Content(file, request);
             }
-            return Pictures.Transfer(request) ?? HttpResponse.NotFound();
+            return Pictures.Transfer(request) ?? Club.Transfer(request) ?? HttpResponse.NotFound();
         }
 
         public void Dispose()
