@@ -144,8 +144,14 @@ namespace Tests
             LogOnHere(phone, "pw-twice");
             using (Process other = StartOtherPhone(phone, "pw-twice"))
             {
-                QuickTransferFixture.WaitFor(() => !LogonProcedure.IsLogoned(), 30);
-                other.Kill();
+                try
+                {
+                    QuickTransferFixture.WaitFor(() => !LogonProcedure.IsLogoned(), 30);
+                }
+                finally
+                {
+                    other.Kill();
+                }
             }
         }
 

@@ -18,7 +18,6 @@ namespace TransferServer
         readonly TcpListener m_Listener;
         readonly string m_Ip;
         readonly Dictionary<string, NetworkStream> m_Connections = new Dictionary<string, NetworkStream>();
-        volatile bool m_Stopped;
 
         public Accounts Accounts;
         public Pictures Pictures;
@@ -32,7 +31,7 @@ namespace TransferServer
             m_Ip = ip;
             m_Listener = new TcpListener(IPAddress.Parse(ip), port);
             m_Listener.Start();
-            new Thread(AcceptLoop) { IsBackground = true, Name = "longlink" }.Start();
+            new Thread(() => TransferServer.AcceptLoop(m_Listener, Serve)) { IsBackground = true, Name = "longlink" }.Start();
         }
 
         // ip:port, as the logon answers it (CIP)
@@ -47,23 +46,6 @@ namespace TransferServer
             lock (m_Connections)
             {
                 return m_Connections.ContainsKey(sid);
-            }
-        }
-
-        void AcceptLoop()
-        {
-            while (!m_Stopped)
-            {
-                TcpClient client;
-                try
-                {
-                    client = m_Listener.AcceptTcpClient();
-                }
-                catch (SocketException)
-                {
-                    return;
-                }
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 
@@ -300,7 +282,6 @@ namespace TransferServer
 
         public void Dispose()
         {
-            m_Stopped = true;
             m_Listener.Stop();
         }
     }

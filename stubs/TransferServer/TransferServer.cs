@@ -45,7 +45,6 @@ namespace TransferServer
         readonly TcpListener m_Proxy;
         readonly X509Certificate2 m_Certificate;
         readonly Dictionary<string, Func<JsonObject, HttpRequest, JsonObject>> m_Routes = new Dictionary<string, Func<JsonObject, HttpRequest, JsonObject>>();
-        volatile bool m_Stopped;
 
         public readonly Accounts Accounts;
         public readonly Pictures Pictures;
@@ -67,7 +66,7 @@ namespace TransferServer
             Club.AddRoutes(m_Routes);
             LongLink.Accounts = Accounts;
             LongLink.Pictures = Pictures;
-            new Thread(AcceptLoop) { IsBackground = true, Name = "proxy" }.Start();
+            new Thread(() => AcceptLoop(m_Proxy, Serve)) { IsBackground = true, Name = "proxy" }.Start();
         }
 
         public int ProxyPort
@@ -102,20 +101,21 @@ namespace TransferServer
             }
         }
 
-        void AcceptLoop()
+        // Serves each connection of the listener on a thread of its own, until the listener is stopped.
+        internal static void AcceptLoop(TcpListener listener, Action<TcpClient> serve)
         {
-            while (!m_Stopped)
+            while (true)
             {
                 TcpClient client;
                 try
                 {
-                    client = m_Proxy.AcceptTcpClient();
+                    client = listener.AcceptTcpClient();
                 }
                 catch (SocketException)
                 {
                     return;
                 }
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                new Thread(() => serve(client)) { IsBackground = true }.Start();
             }
         }
 
@@ -173,7 +173,6 @@ namespace TransferServer
 
         public void Dispose()
         {
-            m_Stopped = true;
             m_Proxy.Stop();
             LongLink.Dispose();
         }
