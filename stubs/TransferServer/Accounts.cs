@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 
 namespace TransferServer
@@ -85,7 +86,8 @@ namespace TransferServer
             }
         }
 
-        static JsonObject Answer(JsonObject request, int rc, string message = null)
+        // FID as the request's, RC, and MSG when there is one
+        internal static JsonObject Answer(JsonObject request, int rc, string message = null)
         {
             var answer = new JsonObject { ["FID"] = (int?)request["FID"] ?? -1, ["RC"] = rc };
             if (message != null)
@@ -334,14 +336,12 @@ namespace TransferServer
             string body = Encoding.Latin1.GetString(http.Body);
             foreach (string part in body.Split(boundary))
             {
-                int headEnd = part.IndexOf("\n\n", StringComparison.Ordinal);
-                int crlfEnd = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                int start = headEnd < 0 ? crlfEnd + 4 : (crlfEnd >= 0 && crlfEnd < headEnd ? crlfEnd + 4 : headEnd + 2);
-                if (crlfEnd < 0 && headEnd < 0 || !part.Substring(0, start).Contains("name=\"" + name + "\""))
+                Match headEnd = Regex.Match(part, "\r?\n\r?\n");
+                if (!headEnd.Success || !part.Substring(0, headEnd.Index).Contains("name=\"" + name + "\""))
                 {
                     continue;
                 }
-                string content = part.Substring(start);
+                string content = part.Substring(headEnd.Index + headEnd.Length);
                 content = content.EndsWith("\r\n") ? content.Substring(0, content.Length - 2) : content.EndsWith("\n") ? content.Substring(0, content.Length - 1) : content;
                 return Encoding.Latin1.GetBytes(content);
             }

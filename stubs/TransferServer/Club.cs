@@ -54,21 +54,16 @@ namespace TransferServer
             routes["/api/activity/piccount"] = SetCount;
         }
 
-        static JsonObject Answer(int fid, int rc, string message)
-        {
-            return new JsonObject { ["FID"] = fid, ["RC"] = rc, ["MSG"] = message };
-        }
-
         JsonObject FaceList(JsonObject request, HttpRequest http)
         {
             if (m_Accounts.SessionPhone((string)request["SID"]) == null)
             {
-                JsonObject refused = Answer(8, 6, "unknown session");
+                JsonObject refused = Accounts.Answer(request, 6, "unknown session");
                 refused["Data"] = new JsonArray();
                 return refused;
             }
             JsonArray faces = m_Faces["faces"].AsArray();
-            JsonObject answer = Answer(8, 0, "");
+            JsonObject answer = Accounts.Answer(request, 0, "");
             answer["Data"] = new JsonArray(new JsonObject
             {
                 ["SFV"] = (int)m_Faces["SFV"], ["NUM"] = faces.Count,
@@ -83,7 +78,7 @@ namespace TransferServer
 
         JsonObject Intro(JsonObject request, HttpRequest http)
         {
-            JsonObject answer = Answer(28, m_Accounts.SessionPhone((string)request["SID"]) == null ? 6 : 0, "");
+            JsonObject answer = Accounts.Answer(request, m_Accounts.SessionPhone((string)request["SID"]) == null ? 6 : 0, "");
             answer["Data"] = new JsonArray((int)answer["RC"] != 0 ? new JsonNode[0] : m_Activities.Select(a => (JsonNode)new JsonObject
             {
                 ["AN"] = (string)a["AN"], ["AID"] = (long)a["AID"], ["AE"] = (int)a["AE"], ["FLAG"] = (int)a["FLAG"],
@@ -96,7 +91,7 @@ namespace TransferServer
         // TYPE 1 (adverts) adds the activity's advert as an RT 1 item.
         JsonObject Detail(JsonObject request, HttpRequest http)
         {
-            JsonObject answer = Answer(29, 0, "");
+            JsonObject answer = Accounts.Answer(request, 0, "");
             if (m_Accounts.SessionPhone((string)request["SID"]) == null)
             {
                 answer["RC"] = 6;
@@ -133,7 +128,7 @@ namespace TransferServer
         {
             string phone = m_Accounts.SessionPhone((string)request["SID"]);
             ClubPicture picture = m_Pictures.FirstOrDefault(p => p.Id == (long)request["PID"]);
-            JsonObject answer = Answer(30, phone == null ? 6 : picture == null ? 9 : 0, phone == null ? "unknown session" : picture == null ? "unknown picture" : "");
+            JsonObject answer = Accounts.Answer(request, phone == null ? 6 : picture == null ? 9 : 0, phone == null ? "unknown session" : picture == null ? "unknown picture" : "");
             lock (m_Pictures)
             {
                 answer["SN"] = picture == null ? "" : picture.ActivityId.ToString();
@@ -154,7 +149,7 @@ namespace TransferServer
             ClubPicture picture = m_Pictures.FirstOrDefault(p => p.Id == (long)request["PID"]);
             if (phone == null || picture == null)
             {
-                return Answer(31, phone == null ? 6 : 9, phone == null ? "unknown session" : "unknown picture");
+                return Accounts.Answer(request, phone == null ? 6 : 9, phone == null ? "unknown session" : "unknown picture");
             }
             lock (m_Pictures)
             {
@@ -163,10 +158,10 @@ namespace TransferServer
                     case CountView: picture.Views++; break;
                     case CountLike: if (picture.LikedBy.Add(phone)) picture.Likes++; break;
                     case CountResend: picture.Resends++; break;
-                    default: return Answer(31, 10, "unknown TYPE");
+                    default: return Accounts.Answer(request, 10, "unknown TYPE");
                 }
             }
-            return Answer(31, 0, "");
+            return Accounts.Answer(request, 0, "");
         }
 
         // The faces' and the club's images: blank placeholder files; null for other paths.
