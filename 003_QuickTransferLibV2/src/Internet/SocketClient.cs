@@ -141,6 +141,8 @@ namespace QuickTransferLibV2.Internet
 
                         // Inline event handler for the Completed event.
                         // Note: This event handler was implemented inline in order to make this method self-contained.
+                        // each receive signals its own event: one still pending on a closed socket must not end the next
+                        ManualResetEvent received = new ManualResetEvent(false);
                         EventHandler<SocketAsyncEventArgs> onCompleted = (s, e) =>
                         {
                             if (e.SocketError == SocketError.Success)
@@ -160,12 +162,12 @@ namespace QuickTransferLibV2.Internet
                             socketError = e.SocketError;
 
                             // Signal that the request is complete, unblocking the UI thread
-                            m_ReceiveClient.Set();
+                            received.Set();
                         };
                         socketEventArg.Completed += onCompleted;
 
                         // Sets the state of the event to nonsignaled, causing threads to block
-                        m_ReceiveClient.Reset();
+                        m_ReceiveClient = received;
 
                         // Receives data asynchronously from a remote host using the ReceiveAsync method
                         if (!_socket.ReceiveAsync(socketEventArg)) onCompleted(_socket, socketEventArg);
