@@ -51,10 +51,11 @@ namespace Tests
             {
                 Assert.StartsWith("/Faces/Thumb/", face.ThumbPath);
                 Assert.Equal(DataFile("face_t.png"), Stored(face.ThumbPath));
+                // one at a time, as a page asks for them
                 model.DownloadFaceImage(face.AutoId);
+                QuickTransferFixture.WaitFor(() => GlobalConfigInstance.m_IsolatedStorage.FileExists(face.ImagePath), 15);
+                Assert.Equal(DataFile("face.png"), Stored(face.ImagePath));
             }
-            QuickTransferFixture.WaitFor(() => stored.All(f => GlobalConfigInstance.m_IsolatedStorage.FileExists(f.ImagePath)), 15);
-            Assert.All(stored, f => Assert.Equal(DataFile("face.png"), Stored(f.ImagePath)));
 
             Assert.NotEqual(0, QuickTransferFixture.Run<FaceList_Response>(cb => new FaceListProtocol("UNKNOWN", 1, cb).ProtocolRun()).resp._ResualtCode);
         }
