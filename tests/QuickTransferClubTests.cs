@@ -34,6 +34,11 @@ namespace Tests
             return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", name));
         }
 
+        static FaceDownloadStatus[] Statuses()
+        {
+            return new DatabaseContent(QuickTransferFixture.ConnectionString).tab_FaceList.Select(f => f.FaceStatus).ToArray();
+        }
+
         [Fact]
         public void FacesAreListedStoredAndDownloaded()
         {
@@ -45,7 +50,8 @@ namespace Tests
             model.UpdataFaces(faces);
             var stored = new DatabaseContent(QuickTransferFixture.ConnectionString).tab_FaceList.ToList();
             Assert.Equal(new[] { "大笑", "微笑", "难过" }, stored.Select(f => f.FaceName).OrderBy(n => n));
-            QuickTransferFixture.WaitFor(() => stored.All(f => GlobalConfigInstance.m_IsolatedStorage.FileExists(f.ThumbPath)), 15);
+            // AutoDownloadFaces fetches the thumbnails one after another, then saves their status
+            QuickTransferFixture.WaitFor(() => Statuses().All(s => s == FaceDownloadStatus.ThumbDownloaded), 15);
 
             foreach (FaceContent face in stored)
             {
@@ -56,6 +62,7 @@ namespace Tests
                 QuickTransferFixture.WaitFor(() => GlobalConfigInstance.m_IsolatedStorage.FileExists(face.ImagePath), 15);
                 Assert.Equal(DataFile("face.png"), Stored(face.ImagePath));
             }
+            QuickTransferFixture.WaitFor(() => Statuses().All(s => s == (FaceDownloadStatus.ThumbDownloaded | FaceDownloadStatus.ImageDownloaded)));
 
             Assert.NotEqual(0, QuickTransferFixture.Run<FaceList_Response>(cb => new FaceListProtocol("UNKNOWN", 1, cb).ProtocolRun()).resp._ResualtCode);
         }

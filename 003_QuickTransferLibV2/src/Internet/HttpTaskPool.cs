@@ -22,7 +22,7 @@ namespace QuickTransferLibV2.Internet
             if (!queryColl.Any())
             {
                 HttpTransferTask httpTask = new HttpTransferTask(taskType, serverURL, isolatedPaht, contentId, 
-                    onProgressChanged, onWorkComleted + OnTaskComleted);
+                    onProgressChanged, OnTaskComleted + onWorkComleted);
                 m_TaskCollection.Add(httpTask);
             }
 
@@ -51,7 +51,7 @@ namespace QuickTransferLibV2.Internet
 
         private static void OnTaskComleted(Object sender, RunWorkerCompletedEventArgs e)
         {
-            // 任务已经先调用了调用者的回调
+            // 先将任务移出任务池，然后任务再调用调用者的回调
             HttpTransferTask httpTask = sender as HttpTransferTask;
             m_TaskCollection.Remove(httpTask);
             HttpTaskPool.SheduleTask();
