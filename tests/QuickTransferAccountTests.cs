@@ -37,7 +37,6 @@ namespace Tests
         {
             string phone = m_Fixture.NewAccount("secret2");
             var frame = (PhoneApplicationFrame)System.Windows.Application.Current.RootVisual;
-            GlobalConfigInstance.LogonUserInfo.CurrentUserInfo = null;
 
             LogonProcedure.LogonToQuickTransfer(phone, "secret2");
             QuickTransferFixture.WaitFor(() => LogonProcedure.IsLogoned() && frame.Source.OriginalString == "/Views/SendPage.xaml");
@@ -63,6 +62,24 @@ namespace Tests
             LogonProcedure.LogOut();
             Assert.False(LogonProcedure.IsLogoned());
             QuickTransferFixture.WaitFor(() => frame.Source.OriginalString == "/Views/LogonAndregisterPage.xaml");
+        }
+
+        [Fact]
+        public void AnotherNumberOnThisPhoneGetsItsOwnStoredUser()
+        {
+            string first = m_Fixture.NewAccount("first-pw");
+            string second = m_Fixture.NewAccount("second-pw");
+            LogonProcedure.LogonToQuickTransfer(first, "first-pw");
+            QuickTransferFixture.WaitFor(() => LogonProcedure.IsLogoned());
+            GlobalConfigInstance.LogonUserInfo.SetUserWeiboBinding(first, WeiBoBindStatus.Sian_Binded, true, "sina-key");
+            LogonProcedure.LogOut();
+
+            LogonProcedure.LogonToQuickTransfer(second, "second-pw");
+            QuickTransferFixture.WaitFor(() => LogonProcedure.IsLogoned());
+            var users = new QuickTransferLibV2.Database.DatabaseContent(QuickTransferFixture.ConnectionString).tab_UserInfo.ToList();
+            var stored = users.Single(u => u.UserName == first);
+            Assert.Equal(("first-pw", "sina-key"), (stored.Password, stored.SinaKey));
+            Assert.Null(users.Single(u => u.UserName == second).SinaKey);
         }
 
         [Fact]

@@ -70,7 +70,6 @@ namespace Tests
 
         void LogOnHere(string phone, string password)
         {
-            GlobalConfigInstance.LogonUserInfo.CurrentUserInfo = null;
             LogonProcedure.LogonToQuickTransfer(phone, password);
             QuickTransferFixture.WaitFor(() => LogonProcedure.IsLogoned());
             m_Fixture.OpenLongLink();

@@ -119,7 +119,8 @@ namespace QuickTransferLibV2.Procedure
         }
         public static void LogonToQuickTransfer(string strPhoneNumber, string strPassWord)
         {
-            if (GlobalConfigInstance.LogonUserInfo.CurrentUserInfo == null)
+            if (GlobalConfigInstance.LogonUserInfo.CurrentUserInfo == null
+                || GlobalConfigInstance.LogonUserInfo.CurrentUserInfo.UserName != strPhoneNumber)
             {
                 GlobalConfigInstance.LogonUserInfo.CurrentUserInfo = new Database.UserInfo();
             }
