@@ -31,7 +31,7 @@ namespace QuickTransferLibV2.Configs
     public enum PushNotifyStatus
     {
         Toast_Enable=1,
-        Tile_Enable=1
+        Tile_Enable=2
     }
 
     public enum DEVICE_OS_TYPE

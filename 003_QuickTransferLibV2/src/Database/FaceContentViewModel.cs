@@ -183,7 +183,7 @@ namespace QuickTransferLibV2.Database
         {
             #region 对表情列表进行筛选，筛选出最新版本的表情，并且交给后台去执行
             this.BeginInteraction();
-            Int32 maxValue = m_DatabaseContent.tab_FaceList.Select(face => face.FaceVersion).Max();
+            Int32 maxValue = m_DatabaseContent.tab_FaceList.Select(face => (Int32?)face.FaceVersion).Max() ?? 0;
             List<FaceContent> faceItemsInDB = m_DatabaseContent.tab_FaceList.Where(face => face.FaceVersion == maxValue).ToList();
             this.EndInteraction();
             #endregion
@@ -224,6 +224,7 @@ namespace QuickTransferLibV2.Database
                                              });
 
                                              taskEvent.WaitOne();
+                                             taskEvent.Close();
 
                                              if (m_IsCancelDownload)
                                              {
@@ -241,7 +242,9 @@ namespace QuickTransferLibV2.Database
                                      }
 
 
+                                     this.BeginInteraction();
                                      DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+                                     this.EndInteraction();
                                  };
             worker.RunWorkerAsync();
             #endregion
@@ -287,7 +290,9 @@ namespace QuickTransferLibV2.Database
                         else
                         {
                             faceContent.FaceStatus |= FaceDownloadStatus.ImageDownloaded;
+                            this.BeginInteraction();
                             this.m_DatabaseContent.SubmitChanges();
+                            this.EndInteraction();
                         }
 
                         if (OnFaceImageDownloadCompleted != null)

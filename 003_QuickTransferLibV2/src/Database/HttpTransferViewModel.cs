@@ -27,19 +27,32 @@ namespace QuickTransferLibV2.Database
         public void LoadHttpTransferFromDatabase()
         {
             BeginInteraction();
-            var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where (int)transfer.TransferState != (int)TransferStatus.TaskStatusFinish select transfer;
-            m_HttpFileTransferQuery.ToList();
-            EndInteraction();
+            try
+            {
+                var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where (int)transfer.TransferState != (int)TransferStatus.TaskStatusFinish select transfer;
+                m_HttpFileTransferQuery.ToList();
+            }
+            finally
+            {
+                EndInteraction();
+            }
         }
 
         public void AddTransferItem(HttpFileTransfer item)
         {
             try
             {
+                List<HttpFileTransfer> m_HttpFileTransferList;
                 BeginInteraction();
-                var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where transfer.ServerURL == item.ServerURL select transfer;
-                List<HttpFileTransfer> m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
-                EndInteraction();
+                try
+                {
+                    var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where transfer.ServerURL == item.ServerURL select transfer;
+                    m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
+                }
+                finally
+                {
+                    EndInteraction();
+                }
 
                 if (m_HttpFileTransferList.Any())
                 {
@@ -47,9 +60,15 @@ namespace QuickTransferLibV2.Database
                 }
 
                 BeginInteraction();
-                DatabaseContent.Insert<HttpFileTransfer>(item, GlobalConfigInstance.m_DatabaseContent.tab_HttpFileTransfer,
-                                                    true);
-                EndInteraction();
+                try
+                {
+                    DatabaseContent.Insert<HttpFileTransfer>(item, GlobalConfigInstance.m_DatabaseContent.tab_HttpFileTransfer,
+                                                        true);
+                }
+                finally
+                {
+                    EndInteraction();
+                }
             }
             catch (Exception ex)
             {
@@ -61,30 +80,51 @@ namespace QuickTransferLibV2.Database
         {
             try
             {
+                List<HttpFileTransfer> m_HttpFileTransferList;
                 BeginInteraction();
-                var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where transfer.AutoId == item.AutoId select transfer;
-                List<HttpFileTransfer> m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
-                EndInteraction();
+                try
+                {
+                    var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where transfer.AutoId == item.AutoId select transfer;
+                    m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
+                }
+                finally
+                {
+                    EndInteraction();
+                }
 
                 if (m_HttpFileTransferList.Any())
                 {
                     m_HttpFileTransferList.First().TransferState = transferStatus;
                     BeginInteraction();
-                    DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
-                    EndInteraction();
+                    try
+                    {
+                        DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+                    }
+                    finally
+                    {
+                        EndInteraction();
+                    }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, ex.Message);
             }
         }
 
         public bool CheckIfDownloaded(string serverURL)
         {
+            List<HttpFileTransfer> m_HttpFileTransferList;
             BeginInteraction();
-            var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where transfer.ServerURL == serverURL && (int)transfer.TransferState != (int)TransferStatus.TaskStatusFinish select transfer;
-            List<HttpFileTransfer> m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
-            EndInteraction();
+            try
+            {
+                var m_HttpFileTransferQuery = from HttpFileTransfer transfer in this.m_DatabaseContent.tab_HttpFileTransfer where transfer.ServerURL == serverURL && (int)transfer.TransferState != (int)TransferStatus.TaskStatusFinish select transfer;
+                m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
+            }
+            finally
+            {
+                EndInteraction();
+            }
 
             if (m_HttpFileTransferList.Any())
             {
@@ -96,19 +136,32 @@ namespace QuickTransferLibV2.Database
 
         public void FinishTransfer(HttpFileTransfer item)
         {
+            List<HttpFileTransfer> m_HttpFileTransferList;
             BeginInteraction();
-            var m_HttpFileTransferQuery = from HttpFileTransfer transfer 
-                                          in this.m_DatabaseContent.tab_HttpFileTransfer 
-                                          where transfer.AutoId == item.AutoId select transfer;
-            List<HttpFileTransfer> m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
-            EndInteraction();
+            try
+            {
+                var m_HttpFileTransferQuery = from HttpFileTransfer transfer 
+                                              in this.m_DatabaseContent.tab_HttpFileTransfer 
+                                              where transfer.AutoId == item.AutoId select transfer;
+                m_HttpFileTransferList = m_HttpFileTransferQuery.ToList();
+            }
+            finally
+            {
+                EndInteraction();
+            }
 
             if (m_HttpFileTransferList.Any())
             {
                 m_HttpFileTransferList.First().FinishTime = DateTime.Now.ToLocalTime();
                 BeginInteraction();
-                DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
-                EndInteraction();
+                try
+                {
+                    DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
+                }
+                finally
+                {
+                    EndInteraction();
+                }
             }
         }
     }

@@ -10,7 +10,7 @@ namespace QuickTransferLibV2.Database
 
         protected void BeginInteraction()
         {
-            r_SyncInteraction.WaitOne(3000);
+            r_SyncInteraction.WaitOne();
             m_IsBeginCalled = true;
         }
 

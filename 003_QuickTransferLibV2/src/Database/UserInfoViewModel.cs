@@ -56,7 +56,7 @@ namespace QuickTransferLibV2.Database
             set
             {
                 m_CurrentUserInfo = value;
-                this.NotifyPropertyChanged("UserContent");
+                this.NotifyPropertyChanged("CurrentUserInfo");
             }
         }
 
@@ -68,9 +68,9 @@ namespace QuickTransferLibV2.Database
             }
             
             BeginInteraction();
-            var userInfo = from user in m_DatabaseContent.tab_UserInfo
-                           where user.UserName == userName
-                           select user;
+            var userInfo = (from user in m_DatabaseContent.tab_UserInfo
+                            where user.UserName == userName
+                            select user).ToList();
             EndInteraction();
 
             if (userInfo.Any())
@@ -85,9 +85,9 @@ namespace QuickTransferLibV2.Database
             {
                 
                 BeginInteraction();
-                var users = from user in m_DatabaseContent.tab_UserInfo
-                            where user.UserName == userInfo.UserName
-                            select user;
+                var users = (from user in m_DatabaseContent.tab_UserInfo
+                             where user.UserName == userInfo.UserName
+                             select user).ToList();
                 EndInteraction();
 
                 if (0 == users.Count())
@@ -113,9 +113,9 @@ namespace QuickTransferLibV2.Database
         public void ChangerUserPassword(String userName, String password)
         {
             BeginInteraction();
-            var users = from user in m_DatabaseContent.tab_UserInfo
-                        where user.UserName == userName
-                        select user;
+            var users = (from user in m_DatabaseContent.tab_UserInfo
+                         where user.UserName == userName
+                         select user).ToList();
             EndInteraction();
 
             if (users.Any())
@@ -132,9 +132,9 @@ namespace QuickTransferLibV2.Database
         public void SetUserPushNotify(String userName, PushNotifyStatus pushStatus, bool bEnable)
         {
             BeginInteraction();
-            var users = from user in m_DatabaseContent.tab_UserInfo
-                        where user.UserName == userName
-                        select user;
+            var users = (from user in m_DatabaseContent.tab_UserInfo
+                         where user.UserName == userName
+                         select user).ToList();
             EndInteraction();
 
             if (users.Any())
@@ -158,9 +158,9 @@ namespace QuickTransferLibV2.Database
         public void SetUserWeiboBinding(String userName, WeiBoBindStatus bindStatus, bool bBind, string key = null)
         {
             BeginInteraction();
-            var users = from user in m_DatabaseContent.tab_UserInfo
-                        where user.UserName == userName
-                        select user;
+            var users = (from user in m_DatabaseContent.tab_UserInfo
+                         where user.UserName == userName
+                         select user).ToList();
             EndInteraction();
 
             if (users.Any())
@@ -175,27 +175,29 @@ namespace QuickTransferLibV2.Database
                     user.UserWeiboBindStatus &= ~bindStatus;
                 }
 
-                CurrentUserInfo.UserWeiboBindStatus = user.UserWeiboBindStatus;
+                // 只更新当前登录用户的内存信息
+                UserInfo current = (null != CurrentUserInfo && CurrentUserInfo.UserName == userName) ? CurrentUserInfo : user;
+                current.UserWeiboBindStatus = user.UserWeiboBindStatus;
 
                 if ((bindStatus & WeiBoBindStatus.Sian_Binded) > 0)
                 {
                     user.SinaKey = key;
-                    CurrentUserInfo.SinaKey = key;
+                    current.SinaKey = key;
                 }
                 if ((bindStatus & WeiBoBindStatus.Tentent_Binded) > 0)
                 {
                     user.TencentKey = key;
-                    CurrentUserInfo.TencentKey = key;
+                    current.TencentKey = key;
                 }
                 if ((bindStatus & WeiBoBindStatus.RenRen_Binded) > 0)
                 {
                     user.RenRenKey = key;
-                    CurrentUserInfo.RenRenKey = key;
+                    current.RenRenKey = key;
                 }
                 if ((bindStatus & WeiBoBindStatus.Facebook_Binded) > 0)
                 {
                     user.FacebookKey = key;
-                    CurrentUserInfo.FacebookKey = key;
+                    current.FacebookKey = key;
                 }
 
                 DatabaseContent.GlobalDatabaseInstance.SubmitChanges();
@@ -205,9 +207,9 @@ namespace QuickTransferLibV2.Database
         public void SetUserAutoLogo(String userName, bool bAutologon)
         {
             BeginInteraction();
-            var users = from user in m_DatabaseContent.tab_UserInfo
-                        where user.UserName == userName
-                        select user;
+            var users = (from user in m_DatabaseContent.tab_UserInfo
+                         where user.UserName == userName
+                         select user).ToList();
             EndInteraction();
 
             if (users.Any())
@@ -229,9 +231,9 @@ namespace QuickTransferLibV2.Database
         public UserInfo GetUserInfo(string userName)
         {
             BeginInteraction();
-            var users = from user in m_DatabaseContent.tab_UserInfo
-                        where user.UserName == userName
-                        select user;
+            var users = (from user in m_DatabaseContent.tab_UserInfo
+                         where user.UserName == userName
+                         select user).ToList();
             EndInteraction();
 
             if (users.Any())
@@ -245,9 +247,9 @@ namespace QuickTransferLibV2.Database
         public void SetUserGuidSprits(string userName, GuidSpritsStatus guidStatus)
         {
             BeginInteraction();
-            var users = from user in m_DatabaseContent.tab_UserInfo
-                        where user.UserName == userName
-                        select user;
+            var users = (from user in m_DatabaseContent.tab_UserInfo
+                         where user.UserName == userName
+                         select user).ToList();
             EndInteraction();
 
             if (users.Any())
@@ -278,9 +280,9 @@ namespace QuickTransferLibV2.Database
                 string localPhone = HelperPhoneNumber.RemoveLocationNumber(userName);
 
                 BeginInteraction();
-                var users = from user in m_DatabaseContent.tab_UserInfo
-                            where user.UserName == localPhone && user.Location == localCode
-                            select user;
+                var users = (from user in m_DatabaseContent.tab_UserInfo
+                             where user.UserName == localPhone && user.Location == localCode
+                             select user).ToList();
                 EndInteraction();
 
                 if (users.Any())

@@ -42,7 +42,7 @@ namespace QuickTransferLibV2.Internet
         public static void SheduleTask()
         {
             var runTasks = (from v in m_TaskCollection where v.TaskContext.TransferState == TransferStatus.TaskStatusRunning select v);
-            if (runTasks.Count() < m_MaxTaskRunning - 1)
+            if (runTasks.Count() < m_MaxTaskRunning)
             {
                 var nextTask = (from v in m_TaskCollection where v.TaskContext.TransferState == TransferStatus.TaskStatusNew orderby v.TaskContext.CreateTime descending select v);
                 if (nextTask.Any()) { nextTask.First().RunTask(); }

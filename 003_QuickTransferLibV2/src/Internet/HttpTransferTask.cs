@@ -166,9 +166,13 @@ namespace QuickTransferLibV2.Internet
                                 {
                                     if (response.StatusCode == HttpStatusCode.OK)
                                     {
+                                        // 服务器忽略了Range，返回的是整个文件
+                                        writeStream.SetLength(0);
+                                        readStream.CopyTo(writeStream);
                                         writeStream.Flush();
                                         writeStream.Close();
                                         FinishTask();
+                                        bRet = true;
                                     }
                                     else if (response.StatusCode == HttpStatusCode.PartialContent)
                                     {
@@ -182,6 +186,10 @@ namespace QuickTransferLibV2.Internet
                                             readLen = brRead.Read(byReads, 0, EACH_NET_PACKAGE_SIZE);
                                             totalReaded += readLen;
                                             readedData += readLen;
+                                            if (readLen == 0 && readedData < response.ContentLength)
+                                            {
+                                                throw new EndOfStreamException();
+                                            }
 
                                             if (readLen > 0)
                                             {
@@ -272,7 +280,7 @@ namespace QuickTransferLibV2.Internet
                         HttpWebRequest req = result.AsyncState as HttpWebRequest;
                         HttpWebResponse response = req.EndGetResponse(result) as HttpWebResponse;
 
-                        if (GlobalConfigInstance.m_IsolatedStorage.FileExists(downloadName) == true)
+                        if (GlobalConfigInstance.m_IsolatedStorage.FileExists(TaskContext.IsolatedPath) == true)
                         {
                             bRet = true;
                             return;
@@ -293,6 +301,10 @@ namespace QuickTransferLibV2.Internet
                                         {
                                             readLen = brRead.Read(byReads, 0, EACH_NET_PACKAGE_SIZE);
                                             totalReaded += readLen;
+                                            if (readLen == 0 && totalReaded < response.ContentLength)
+                                            {
+                                                throw new EndOfStreamException();
+                                            }
 
                                             if (readLen > 0)
                                             {
@@ -538,10 +550,19 @@ namespace QuickTransferLibV2.Internet
                                                {
                                                    UploadFile(e, uploadResponse._uploadPos);
                                                }
+                                               else
+                                               {
+                                                   throw new InvalidDataException(strResponse);
+                                               }
                                            }
                                        }
 
                                        
+                                   }
+                                   else
+                                   {
+                                       response.Close();
+                                       throw new WebException(response.StatusDescription);
                                    }
                                }
                                catch (WebException webex)

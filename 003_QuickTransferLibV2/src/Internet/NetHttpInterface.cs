@@ -95,6 +95,11 @@ namespace QuickTransferLibV2.Internet
         /// <returns>对象的唯一  </returns>
         public Int32 BegingHttpInterfaceInvoke(String serverURL, Byte[] sendContent, ProgressChangedEventHandler onProgressChanged = null, RunWorkerCompletedEventHandler onWorkComleted = null, Boolean bSendAddition = false)
         {
+            //上一个请求还在运行
+            if (IsRunning())
+            {
+                return -1;
+            }
             //1.1 1.2 检查网络
             if (!NetStatusChangesMonitor.IsNetworkValuable())
             {
@@ -118,9 +123,13 @@ namespace QuickTransferLibV2.Internet
             m_OnProgressChanged = onProgressChanged;
             m_onWorkComleted = onWorkComleted;
             m_backWorkder.WorkerReportsProgress = true;
+            m_backWorkder.ProgressChanged -= OnProgressChanged;
+            m_backWorkder.RunWorkerCompleted -= OnTaskComleted;
+            m_backWorkder.DoWork -= HttpTransfer_DoWork;
             m_backWorkder.ProgressChanged += OnProgressChanged;
             m_backWorkder.RunWorkerCompleted += OnTaskComleted;
             m_backWorkder.DoWork += HttpTransfer_DoWork;
+            m_RetryCounts = 0;
 
             m_bContainsAddition = bSendAddition;
 
@@ -169,6 +178,7 @@ namespace QuickTransferLibV2.Internet
         /// <param name="e">参数 e.Result  表示服务器的响应</param>
         void HttpTransfer_DoWork(object sender, DoWorkEventArgs e)
         {
+            m_ReceivedContent = string.Empty;
             try
             {
                 //创建Web请示对象
@@ -191,6 +201,9 @@ namespace QuickTransferLibV2.Internet
                 //判断是否超时
                 if (!bComleted)
                 {
+                    //取消请求，等它的回调结束
+                    m_httpRequest.Abort();
+                    m_SyncInteraction.WaitOne(GlobalConfigInstance.AdminConfigViewModel.AllAdminConfigInfo.HttpTimeOutOfMS);
                     m_transferException = new Exception("Exception:HttpTransferTimeout");
                 }
             }
@@ -229,11 +242,13 @@ namespace QuickTransferLibV2.Internet
             {
                 m_transferException = Exp;
                 Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, Exp.Message);
+                m_SyncInteraction.Set();
             }
             catch (Exception Exp)
             {
                 m_transferException = Exp;
                 Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, Exp.Message);
+                m_SyncInteraction.Set();
             }
         }
 
@@ -311,7 +326,7 @@ namespace QuickTransferLibV2.Internet
         {
             //重传
             if (++m_RetryCounts < GlobalConfigInstance.AdminConfigViewModel.AllAdminConfigInfo.HttpRetryTimes
-                                        && m_transferException != null)
+                                        && m_transferException != null && !m_backWorkder.CancellationPending)
             {
                 m_transferException = null;//必须先把异常信息置空  
                 //重新执行一次

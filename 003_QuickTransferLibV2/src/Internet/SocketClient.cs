@@ -16,6 +16,8 @@ namespace QuickTransferLibV2.Internet
         private readonly int TIMEOUT_MILLISECONDS = 5000;
         private Socket _socket;
         private ManualResetEvent m_ReceiveClient = new ManualResetEvent(false);
+        // 一个字符的UTF-8字节可能分在两次接收中
+        private Decoder m_ReceiveDecoder = Encoding.UTF8.GetDecoder();
 
         public SocketError Connect(string ipAddress, int port)
         {
@@ -26,6 +28,13 @@ namespace QuickTransferLibV2.Internet
             {
                 // Create DnsEndPoint. The hostName and port are passed in to this method.
                 DnsEndPoint hostEntry = new DnsEndPoint(ipAddress, port);
+
+                // Close the socket of an earlier connect before creating a new one
+                if (_socket != null)
+                {
+                    _socket.Close();
+                }
+                m_ReceiveDecoder.Reset();
 
                 // Create a stream-based, TCP socket using the InterNetwork Address Family. 
                 _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
@@ -54,8 +63,10 @@ namespace QuickTransferLibV2.Internet
                 // If no response comes back within this time then proceed
                 _clientDone.WaitOne(TIMEOUT_MILLISECONDS);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, e.Message);
+                socketError = SocketError.SocketError;
             }
 
             return socketError;
@@ -111,8 +122,10 @@ namespace QuickTransferLibV2.Internet
                     socketError = SocketError.NotInitialized;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, e.Message);
+                socketError = SocketError.SocketError;
             }
 
             return socketError;
@@ -150,7 +163,8 @@ namespace QuickTransferLibV2.Internet
                                 // Retrieve the data from the buffer and remove the tail '\0' character
                                 if (e.Buffer.Length > 0)
                                 {
-                                    receive = Encoding.UTF8.GetString(e.Buffer, e.Offset, e.BytesTransferred);
+                                    char[] chars = new char[Encoding.UTF8.GetMaxCharCount(e.BytesTransferred)];
+                                    receive = new string(chars, 0, m_ReceiveDecoder.GetChars(e.Buffer, e.Offset, e.BytesTransferred, chars, 0));
                                     receive = receive.Trim(new char[] { '\0' });
                                 }
                                 else
@@ -202,8 +216,11 @@ namespace QuickTransferLibV2.Internet
 
                 recvData = receive;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, e.Message);
+                socketError = SocketError.SocketError;
+                recvData = "";
             }
 
             return socketError;

@@ -58,10 +58,10 @@ namespace QuickTransferLibV2.Logs
                 {
                     BeginInteraction();
                     string tmpMessage = m_LogBuffer.ToString();
+                    m_LogBuffer.Clear();
                     EndInteraction();
 
                     streamWriter.Write(tmpMessage);
-                    m_LogBuffer.Clear();
                 }
             }
             catch (Exception)

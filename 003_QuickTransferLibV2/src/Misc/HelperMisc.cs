@@ -358,6 +358,7 @@ namespace QuickTransferLibV2.Misc
             }
 
             wbPicture.SaveJpeg(ms, Convert.ToInt32(destWidth), Convert.ToInt32(destHeight), 0, 100);
+            ms.Seek(0, SeekOrigin.Begin);
             BitmapImage imgThumb = new BitmapImage();
 
             imgThumb.SetSource(ms);
@@ -407,7 +408,10 @@ namespace QuickTransferLibV2.Misc
             }
 
             wbPicture.SaveJpeg(ms, Convert.ToInt32(destWidth), Convert.ToInt32(destHeight), 0, 100);
-            return wbPicture;
+            ms.Seek(0, SeekOrigin.Begin);
+            BitmapImage imgZoomed = new BitmapImage();
+            imgZoomed.SetSource(ms);
+            return new WriteableBitmap(imgZoomed);
         }
 
         /// <summary>
@@ -457,6 +461,7 @@ namespace QuickTransferLibV2.Misc
             destWidth = minLength;
             destHeight = srcHeight / (srcWidth / destWidth);
             wbPicture.SaveJpeg(ms, Convert.ToInt32(destWidth), Convert.ToInt32(destHeight), 0, 100);
+            ms.Seek(0, SeekOrigin.Begin);
             
             BitmapImage imgThumb = new BitmapImage();
 
@@ -674,13 +679,12 @@ namespace QuickTransferLibV2.Misc
 
         public static string GetChinesePhoneNumber(string phoneNumber)
         {
-            phoneNumber = RemoveLocationNumber(phoneNumber);
-
+            //其他国家和地区的号码保留它的区号
             string locationCode = GetLocationCode(phoneNumber);
 
-            if (string.IsNullOrEmpty(locationCode))
+            if (string.IsNullOrEmpty(locationCode) || locationCode == "0086")
             {
-                phoneNumber = "+86" + phoneNumber;
+                phoneNumber = "+86" + RemoveLocationNumber(phoneNumber);
             }
 
             return phoneNumber;

@@ -45,7 +45,7 @@ namespace QuickTransferLibV2.Misc
         }
         public static bool IsChinesePhoneNumber(string phoneNumber)
         {
-            bool bFlag = Regex.IsMatch(phoneNumber, "^((\\+86)||(86)||(\\(\\+86\\))||(\\(86\\)))?[1]+[3,4,5,8]+\\d{9}$");
+            bool bFlag = Regex.IsMatch(phoneNumber, "^((\\+86)||(86)||(\\(\\+86\\))||(\\(86\\)))?1[3458]\\d{9}$");
             bool bFlag2 = Regex.IsMatch(phoneNumber, "(^1(3\\d|5\\d|8\\d)?\\d{8}$)|");
             if (bFlag)
             {

@@ -41,9 +41,9 @@ namespace QuickTransferLibV2.Procedure
                         Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, ex3.Message);   
                     }
                 }
-                catch (Exception)
+                catch (Exception ex2)
                 {
-                 
+                    Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, ex2.Message);
                 }
                
             });

@@ -198,7 +198,7 @@ namespace QuickTransferLibV2.Procedure
 
                                             if (rootFrame != null)
                                             {
-                                                rootFrame.Navigate(new Uri("/Views/UnPassVerifyPage.xaml?Url=" + respVerifyMsg._imageURL+"&Description="+respVerifyMsg._descriptInfo, UriKind.Relative));
+                                                rootFrame.Navigate(new Uri("/Views/UnPassVerifyPage.xaml?Url=" + Uri.EscapeDataString(respVerifyMsg._imageURL ?? "")+"&Description="+Uri.EscapeDataString(respVerifyMsg._descriptInfo ?? ""), UriKind.Relative));
                                             }
                                             
                                         }
@@ -258,23 +258,29 @@ namespace QuickTransferLibV2.Procedure
             BackgroundWorker bgWorker = new BackgroundWorker();
             bgWorker.DoWork += (sender, e) =>
             {
-                try
+                // 断线重连之后继续发送心跳
+                while (true)
                 {
-                    byte[] response = { 0x0b, 0 };
-                    while (!(m_SocketProcedure.IsConnected()))
+                    try
                     {
-                        Thread.Sleep(1000);
-                    }
+                        byte[] response = { 0x0b, 0 };
+                        while (!(m_SocketProcedure.IsConnected()))
+                        {
+                            Thread.Sleep(1000);
+                        }
 
-                    while (m_SocketProcedure.IsConnected())
-                    {
-                        m_SocketProcedure.SendToServer(response, ref svrResponse, false);
-                        AutoResetEvent sleepWaitHandle = new AutoResetEvent(false);
-                        sleepWaitHandle.WaitOne(TimeSpan.FromMinutes(5));
+                        while (m_SocketProcedure.IsConnected())
+                        {
+                            m_SocketProcedure.SendToServer(response, ref svrResponse, false);
+                            AutoResetEvent sleepWaitHandle = new AutoResetEvent(false);
+                            sleepWaitHandle.WaitOne(TimeSpan.FromMinutes(5));
+                            sleepWaitHandle.Close();
+                        }
                     }
-                }
-                catch (Exception)
-                {
+                    catch (Exception ex)
+                    {
+                        Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, ex.Message);
+                    }
                 }
             };
             bgWorker.RunWorkerAsync();
@@ -297,8 +303,9 @@ namespace QuickTransferLibV2.Procedure
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.LoggerToFile(LOGGER_LEVEL.EXCEPTION, ex.Message);
                 }
             };
             bgWorker.RunWorkerAsync();

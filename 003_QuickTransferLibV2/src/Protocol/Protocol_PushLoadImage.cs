@@ -6,6 +6,7 @@ namespace QuickTransferLibV2.Protocol
     /*                 Protocol ID : 21               */
     /**************************************************/
 
+    [DataContract]
     public class PushLoadImage_Resposne
     {
         [DataMember(Name = "FID", IsRequired = true)]

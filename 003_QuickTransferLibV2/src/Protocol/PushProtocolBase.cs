@@ -6,6 +6,7 @@ using QuickTransferLibV2.Misc;
 namespace QuickTransferLibV2.Protocol
 {
 	// ------------- logout -------------
+	[DataContract]
 	public class PushLogout_Resposne
 	{
 		[DataMember(Name = "FID", IsRequired = true)]

@@ -59,6 +59,8 @@ namespace QuickTransferLibV2.Push
                     return;
                 }
             }
+            // 没有自动登录的用户时，按默认设置只开启Toast
+            PushNotifyStatus pushSwitch = (autoUserInfo != null) ? autoUserInfo.PushNotifySwitch.Value : PushNotifyStatus.Toast_Enable;
 
             try
             {
@@ -79,9 +81,9 @@ namespace QuickTransferLibV2.Push
                     // Open new channel ...
                     m_PushChannel.Open();
 
-                    if ((autoUserInfo.PushNotifySwitch & PushNotifyStatus.Toast_Enable) > 0)
+                    if ((pushSwitch & PushNotifyStatus.Toast_Enable) > 0)
                         m_PushChannel.BindToShellToast();
-                    if ((autoUserInfo.PushNotifySwitch & PushNotifyStatus.Toast_Enable) > 0)
+                    if ((pushSwitch & PushNotifyStatus.Tile_Enable) > 0)
                         m_PushChannel.BindToShellTile();
                 }
                 else
@@ -94,6 +96,11 @@ namespace QuickTransferLibV2.Push
                     m_PushChannel.ErrorOccurred += new EventHandler<NotificationChannelErrorEventArgs>(PushChannel_ErrorOccurred);
                     m_PushChannel.ShellToastNotificationReceived += new EventHandler<NotificationEventArgs>(PushChannel_ShellToastNotificationReceived);
                     m_PushChannel.HttpNotificationReceived += new EventHandler<HttpNotificationEventArgs>(PushChannel_HttpRawNotificationReceived);
+
+                    if ((pushSwitch & PushNotifyStatus.Toast_Enable) > 0)
+                        m_PushChannel.BindToShellToast();
+                    if ((pushSwitch & PushNotifyStatus.Tile_Enable) > 0)
+                        m_PushChannel.BindToShellTile();
 
                     // Display current URI
                     VariableParam.m_PushNotifyAddress = m_PushChannel.ChannelUri.ToString();

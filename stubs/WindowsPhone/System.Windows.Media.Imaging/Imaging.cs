@@ -55,13 +55,9 @@ namespace System.Windows.Media.Imaging
     {
         public BitmapCreateOptions CreateOptions { get; set; }
 
-        // The whole stream is the image, wherever its position stands.
         public void SetSource(Stream streamSource)
         {
-            if (streamSource.CanSeek)
-            {
-                streamSource.Seek(0, SeekOrigin.Begin);
-            }
+            // as on the phone, the image is read from the stream's current position
             using (SKBitmap bitmap = SKBitmap.Decode(streamSource))
             {
                 if (bitmap == null)
