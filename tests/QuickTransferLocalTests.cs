@@ -1,13 +1,20 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.Phone.Notification;
 using System.Windows.Media.Imaging;
 using QuickTransferLibV2.Configs;
 using QuickTransferLibV2.Cryptology;
 using QuickTransferLibV2.Database;
+using QuickTransferLibV2.Internet;
 using QuickTransferLibV2.Misc;
 using QuickTransferLibV2.Procedure;
 using QuickTransferLibV2.Protocol;
+using QuickTransferLibV2.Push;
 using SkiaSharp;
 using Xunit;
 
@@ -117,6 +124,68 @@ namespace Tests
 
             LongLinkProcedure.ProcessServerResponse("{\"FID\":34,\"MI\":6,\"PID\":" + sent.ImageId + ",\"DES\":\"refused\"}\0");
             Assert.DoesNotContain(Reopened().tab_SendMsgContent, m => m.AutoId == sent.AutoId);
+
+            Assert.Equal("logged on elsewhere", new PushLogoutProtocol().GetResponseValue("{\"FID\":22,\"MI\":7,\"DES\":\"logged on elsewhere\"}")._descriptInfo);
+            Assert.Equal("http://server.example/a.jpg", new PushLoadImageProtocol().GetResponseValue("{\"FID\":21,\"MI\":8,\"URL\":\"http://server.example/a.jpg\"}")._imageURL);
+        }
+
+        [Fact]
+        public void PushChannelIsBoundAsTheUserSwitchedIt()
+        {
+            string phone = "139" + Rnd.Next(10000000, 99999999);
+            GlobalConfigInstance.AccountHistoryViewModel.AddContent(phone, "secret2");
+            GlobalConfigInstance.LogonUserInfo.SetUserAutoLogo(phone, true);
+            GlobalConfigInstance.AdminConfigViewModel.UpdateCurrentLogoned(phone);
+            GlobalConfigInstance.LogonUserInfo.GetUserInfo(phone).PushNotifySwitch = PushNotifyStatus.Tile_Enable;
+            GlobalConfigInstance.LogonUserInfo.SaveDataBaseConfig();
+
+            // switched off, then on again: the channel is found, and bound for tiles only
+            PushNotify.UnRegisterPushNotify();
+            PushNotify.RegisterPushNotifyServer();
+            HttpNotificationChannel channel = HttpNotificationChannel.Find(HelperDevice.GetDeviceGUID());
+            Assert.True(channel.IsShellTileBound);
+            Assert.False(channel.IsShellToastBound);
+        }
+
+        class Interaction : SyncInteraction
+        {
+            public void Begin() { BeginInteraction(); }
+            public void End() { EndInteraction(); }
+        }
+
+        [Fact]
+        public void DatabaseInteractionsWaitForEachOther()
+        {
+            var holder = new Interaction();
+            holder.Begin();
+            Task<UserInfo> lookup = Task.Run(() => GlobalConfigInstance.LogonUserInfo.GetUserInfo("13700000000"));
+            bool ranMeanwhile = lookup.Wait(4000);
+            holder.End();
+            Assert.False(ranMeanwhile);
+            Assert.True(lookup.Wait(5000));
+        }
+
+        [Fact]
+        public void SocketClientReportsErrorsAndJoinsSplitCharacters()
+        {
+            Assert.Equal(SocketError.SocketError, new SocketClient().Connect("127.0.0.1", 70000));
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new SocketClient();
+            Assert.Equal(SocketError.Success, client.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+            using (TcpClient server = listener.AcceptTcpClient())
+            {
+                byte[] text = Encoding.UTF8.GetBytes("你好");
+                server.GetStream().Write(text, 0, 4);
+                string first = null, second = null;
+                Assert.Equal(SocketError.Success, client.Receive(ref first, default(TimeSpan), true));
+                server.GetStream().Write(text, 4, 2);
+                Assert.Equal(SocketError.Success, client.Receive(ref second, default(TimeSpan), true));
+                Assert.Equal("你好", first + second);
+            }
+            client.Close();
+            listener.Stop();
         }
 
         [Fact]
@@ -128,8 +197,12 @@ namespace Tests
             Assert.Equal("13800000001", HelperPhoneNumber.RemoveLocationNumber("+86 138-0000-0001"));
             Assert.Equal("+8613800000001", HelperPhoneNumber.GetChinesePhoneNumber("13800000001"));
             Assert.Equal(string.Empty, HelperPhoneNumber.RemoveLocationNumber(""));
+            Assert.Equal("+8613800000001", HelperPhoneNumber.GetChinesePhoneNumber("+86 138-0000-0001"));
+            Assert.Equal("+44 20 7946 0958", HelperPhoneNumber.GetChinesePhoneNumber("+44 20 7946 0958"));
             Assert.True(RegexFormat.IsChinesePhoneNumber("13800000001"));
             Assert.False(RegexFormat.IsChinesePhoneNumber("12345"));
+            Assert.False(RegexFormat.IsChinesePhoneNumber("113800000001"));
+            Assert.False(RegexFormat.IsChinesePhoneNumber("1,3800000001"));
             Assert.True(RegexFormat.IsVerifyCode("1234"));
             Assert.False(RegexFormat.IsVauledPassword("12345"));
         }
@@ -162,6 +235,10 @@ namespace Tests
             BitmapImage zoomed = HelperImage.GetZoomImage(source, 50);
             Assert.Equal(100, zoomed.PixelWidth);
             Assert.Equal(50, zoomed.PixelHeight);
+            WriteableBitmap zoomedWritable = HelperImage.GetZoomWritableImage(source, 50);
+            Assert.Equal(100, zoomedWritable.PixelWidth);
+            Assert.Equal(50, zoomedWritable.PixelHeight);
+            Assert.Equal(50, HelperImage.GetFixWidthZoomImage(source, 50).PixelWidth);
 
             WriteableBitmap rotated = HelperImage.GetRotatedWriteableBitmap(new WriteableBitmap(source), HelperImage.ROTATE_ANGLE.ROTATE_90);
             Assert.Equal(100, rotated.PixelWidth);
