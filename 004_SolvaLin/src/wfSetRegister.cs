@@ -93,30 +93,39 @@ namespace SolvaLin
                     regKey = Registry.ClassesRoot.CreateSubKey(".xap");
                     regKey.SetValue("", "DALRATIA.Apps.xap");
                     regKey.SetValue("Content Type", "Application/xap");
+                    regKey.Close();
 
                     regKey = Registry.ClassesRoot.CreateSubKey("DALRATIA.Apps.xap");
                     regKey.SetValue("", "Windows Phone Application");
 
                     RegistryKey subKey = regKey.CreateSubKey(@"DefaultIcon");
                     subKey.SetValue("", System.Environment.ExpandEnvironmentVariables("%CommonProgramFiles%") + @"\Xda.cn\XapInstaller\DalratiaAssRelIcon.ico");
+                    subKey.Close();
 
                     subKey = regKey.CreateSubKey(@"shell\open\command");
                     subKey.SetValue("", "\"" + strExeFilePath + "\" \"%1\"");
+                    subKey.Close();
+                    regKey.Close();
                 }
                 else//第二次安装，再次覆盖一下
                 {
+                    regKey.Close();
                     regKey = Registry.ClassesRoot.CreateSubKey(".xap");
                     regKey.SetValue("", "DALRATIA.Apps.xap");
                     regKey.SetValue("Content Type", "Application/xap");
+                    regKey.Close();
 
                     regKey = Registry.ClassesRoot.CreateSubKey("DALRATIA.Apps.xap");
                     regKey.SetValue("", "Windows Phone Application");
 
                     RegistryKey subKey = regKey.CreateSubKey(@"DefaultIcon");
                     subKey.SetValue("", System.Environment.ExpandEnvironmentVariables("%CommonProgramFiles%") + @"\Xda.cn\XapInstaller\DalratiaAssRelIcon.ico");
+                    subKey.Close();
 
                     subKey = regKey.CreateSubKey(@"shell\open\command");
                     subKey.SetValue("", "\"" + strExeFilePath + "\" \"%1\"");
+                    subKey.Close();
+                    regKey.Close();
 
                 }
             }

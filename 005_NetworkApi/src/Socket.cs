@@ -57,6 +57,7 @@ namespace NetworkApi
         public void Dispose()
         {
             Close();
+            api.Cleanup();
         }
     }
 }
