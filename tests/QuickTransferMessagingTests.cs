@@ -183,6 +183,14 @@ namespace Tests
         public void TransferAndPushErrors()
         {
             Assert.NotNull(Download("http://api.quicktransfer.example/pic/0.jpg", "/ReceiveImage/missing.jpg"));
+            using (var file = GlobalConfigInstance.m_IsolatedStorage.CreateFile("/SendImage/elsewhere.jpg"))
+            {
+                file.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            }
+            var uploaded = new TaskCompletionSource<Exception>();
+            HttpTaskPool.CreateHttpTransferTask(TransferType.TaskTypeUploadTask, "http://api.quicktransfer.example/api/pic/attaching", "/SendImage/elsewhere.jpg", -1, null, (s, e) => uploaded.TrySetResult(e.Error));
+            Assert.True(uploaded.Task.Wait(30000), "upload did not end");
+            Assert.NotNull(uploaded.Task.Result);
 
             PreSendImage_Response toNobody = QuickTransferFixture.Run<PreSendImage_Response>(cb =>
                 new PreSendImageProtocol(VariableParam.m_CertigierID, 0, "", "", "x.jpg", 1, cb).ProtocolRun()).resp;

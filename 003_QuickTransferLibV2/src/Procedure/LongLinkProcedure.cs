@@ -323,7 +323,11 @@ namespace QuickTransferLibV2.Procedure
                     try
                     {
                         string svrResponse = string.Empty;
-                        m_SocketProcedure.ReceiveFromServer(ref svrResponse);
+                        // 没有连接(例如已注销)时稍等再试，不空转
+                        if (!m_SocketProcedure.ReceiveFromServer(ref svrResponse))
+                        {
+                            Thread.Sleep(1000);
+                        }
                         if (RegexFormat.IsVaildString(svrResponse,8))
                         {
                             ProcessServerResponse(svrResponse);
