@@ -8,7 +8,7 @@ namespace Tests
     public class LanguagePackageTests
     {
         [Fact]
-        public void StringsUsedBy003AreRead()
+        public void StringsUsedByQuickTransferLibV2AreRead()
         {
             Assert.False(string.IsNullOrEmpty(Language.MSGBOX_WND_NETERROR));
             Assert.False(string.IsNullOrEmpty(Language.MSGBOX_WND_MSGINFO));

@@ -7,10 +7,10 @@ using Xunit;
 
 namespace Tests
 {
-    // 002 is not built here: its XAML views are checked against the code-behind that loads them.
+    // PersonalityTest is not built here: its XAML views are checked against the code-behind that loads them.
     public class PersonalityTestXamlTests
     {
-        static readonly string Src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "002_PersonalityTest", "src"));
+        static readonly string Src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "PersonalityTest", "src"));
         static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
         static readonly string[] Events = { "Click", "Checked", "Tap", "Loaded", "BackKeyPress", "Launching", "Closing", "Activated", "Deactivated" };
 

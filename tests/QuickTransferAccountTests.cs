@@ -9,8 +9,8 @@ using Xunit;
 
 namespace Tests
 {
-    // 003's account, logon and profile jobs against the replacement server.
-    [Collection("003")]
+    // QuickTransferLibV2's account, logon and profile jobs against the replacement server.
+    [Collection("QuickTransferLibV2")]
     public class QuickTransferAccountTests
     {
         readonly QuickTransferFixture m_Fixture;

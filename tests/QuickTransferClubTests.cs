@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     // Faces and the club (shared pictures) against the replacement server.
-    [Collection("003")]
+    [Collection("QuickTransferLibV2")]
     public class QuickTransferClubTests
     {
         readonly QuickTransferFixture m_Fixture;

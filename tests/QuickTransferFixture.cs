@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    // 003 keeps its state in statics, as the phone app does: it is started once, as the app starts it,
+    // QuickTransferLibV2 keeps its state in statics, as the phone app does: it is started once, as the app starts it,
     // over an isolated store and an address book of its own, with the replacement server on this machine.
     public class QuickTransferFixture : IDisposable
     {
@@ -93,7 +93,7 @@ namespace Tests
         }
     }
 
-    [CollectionDefinition("003")]
+    [CollectionDefinition("QuickTransferLibV2")]
     public class QuickTransferCollection : ICollectionFixture<QuickTransferFixture>
     {
     }

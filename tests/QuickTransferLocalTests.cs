@@ -20,8 +20,8 @@ using Xunit;
 
 namespace Tests
 {
-    // 003's jobs that need no server.
-    [Collection("003")]
+    // QuickTransferLibV2's jobs that need no server.
+    [Collection("QuickTransferLibV2")]
     public class QuickTransferLocalTests
     {
         static readonly Random Rnd = new Random();

@@ -13,8 +13,8 @@ using Xunit;
 
 namespace Tests
 {
-    // Sending and receiving pictures: this process is one phone, the 003 example started as a process is the other.
-    [Collection("003")]
+    // Sending and receiving pictures: this process is one phone, the QuickTransferLibV2 example started as a process is the other.
+    [Collection("QuickTransferLibV2")]
     public class QuickTransferMessagingTests
     {
         static readonly string Example = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "examples", "QuickTransferExample", "bin",

@@ -11,8 +11,8 @@ namespace Tests
     public class SolvaLinTests
     {
         static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", ".."));
-        static readonly string Exe = Path.Combine(Root, "004_SolvaLin", "bin", new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name, "net48", "SolvaLin.exe");
-        static readonly byte[] IconResource = File.ReadAllBytes(Path.Combine(Root, "004_SolvaLin", "Resources", "DalratiaAssRelIcon.ico"));
+        static readonly string Exe = Path.Combine(Root, "SolvaLin", "bin", new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name, "net48", "SolvaLin.exe");
+        static readonly byte[] IconResource = File.ReadAllBytes(Path.Combine(Root, "SolvaLin", "Resources", "DalratiaAssRelIcon.ico"));
 
         readonly string m_dir = Directory.CreateTempSubdirectory("solvalin").FullName;
 
