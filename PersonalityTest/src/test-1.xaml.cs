@@ -20,50 +20,48 @@ namespace PersonalityTest
         /// </summary>
         public test_1()
         {
-            List<Test> lstTestSub = new List<Test>();
-            lstTestSub.Add(new Test() { question = "你更喜欢吃那种水果？", answer = new Dictionary<int, string>() {
+            lstTest = new List<Test>();
+            lstTest.Add(new Test() { question = "你更喜欢吃那种水果？", answer = new Dictionary<int, string>() {
                 {2,"草莓"},{3,"苹果"},{5,"西瓜"},{10,"菠萝"},{15,"橘子"}}});
-            lstTestSub.Add(new Test() { question = "你平时休闲经常去的地方？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "你平时休闲经常去的地方？", answer = new Dictionary<int, string>() {
                 {2,"郊外"},{3,"电影院"},{5,"公园"},{10,"商场"},{15,"酒吧"},{20,"练歌房"}}});
-            lstTestSub.Add(new Test() { question = "你认为容易吸引你的人是？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "你认为容易吸引你的人是？", answer = new Dictionary<int, string>() {
                 {2,"有才气的人"},{3,"依赖你的人"},{5,"优雅的人"},{10,"善良的人"},{15,"性情豪放的人"}}});
-            lstTestSub.Add(new Test() { question = "如果你可以成为一种动物，你希望自己是哪种？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "如果你可以成为一种动物，你希望自己是哪种？", answer = new Dictionary<int, string>() {
                 {2,"猫"},{3,"马"},{5,"大象"},{10,"猴子"},{15,"狗"},{20,"狮子"}}});
-            lstTestSub.Add(new Test() { question = "天气很热，你更愿意选择什么方式解暑？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "天气很热，你更愿意选择什么方式解暑？", answer = new Dictionary<int, string>() {
                 {5,"游泳"},{10,"喝冷饮"},{15,"开空调"}}});
-            lstTestSub.Add(new Test() { question = "如果必须与一个你讨厌的动物或昆虫在一起生活，你能容忍哪一个？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "如果必须与一个你讨厌的动物或昆虫在一起生活，你能容忍哪一个？", answer = new Dictionary<int, string>() {
                 {2,"蛇"},{5,"猪"},{10,"老鼠"},{15,"苍蝇"}}});
-            lstTestSub.Add(new Test() { question = "你喜欢看哪类电影、电视剧？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "你喜欢看哪类电影、电视剧？", answer = new Dictionary<int, string>() {
                 {2,"悬疑推理类"},{3,"童话神话类"},{5,"自然科学类"},{10,"伦理道德类"},{15,"战争枪战类"}}});
-            lstTestSub.Add(new Test() { question = "以下哪个是你身边必带的物品？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "以下哪个是你身边必带的物品？", answer = new Dictionary<int, string>() {
                 {1,"打火机"},{2,"口红"},{3,"记事本"},{5,"纸巾"},{10,"手机"}}});
-            lstTestSub.Add(new Test() { question = "你出行时喜欢坐什么交通工具？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "你出行时喜欢坐什么交通工具？", answer = new Dictionary<int, string>() {
                 {2,"火车"},{3,"自行车"},{5,"汽车"},{10,"飞机"},{15,"步行"}}});
-            lstTestSub.Add(new Test() { question = "以下颜色你更喜欢哪种？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "以下颜色你更喜欢哪种？", answer = new Dictionary<int, string>() {
                 {2,"紫"},{3,"黑"},{5,"蓝"},{8,"白"},{12,"黄"},{15,"红"}}});
-            lstTestSub.Add(new Test() { question = "下列运动中挑选一个你最喜欢的（不一定擅长）？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "下列运动中挑选一个你最喜欢的（不一定擅长）？", answer = new Dictionary<int, string>() {
                 {2,"瑜珈"},{3,"自行车"},{5,"乒乓球"},{8,"拳击"},{10,"足球"},{15,"蹦极"}}});
-            lstTestSub.Add(new Test() { question = "如果你拥有一座别墅，你认为它应当建立在哪里？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "如果你拥有一座别墅，你认为它应当建立在哪里？", answer = new Dictionary<int, string>() {
                 {2,"湖边"},{3,"草原"},{5,"海边"},{10,"森林"},{15,"城中区"}}});
-            lstTestSub.Add(new Test() { question = "你更喜欢以下哪种天气现象？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "你更喜欢以下哪种天气现象？", answer = new Dictionary<int, string>() {
                 {2,"雪"},{3,"风"},{5,"雨"},{10,"雾"},{15,"雷电"}}});
-            lstTestSub.Add(new Test() { question = "你希望自己的窗口在一座30层大楼的第几层？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "你希望自己的窗口在一座30层大楼的第几层？", answer = new Dictionary<int, string>() {
                 {2,"七层"},{3,"一层"},{5,"二十三层"},{10,"十八层"},{15,"三十层"}}});
-            lstTestSub.Add(new Test() { question = "你认为自己更喜欢在以下哪一个城市中生活？", answer = new Dictionary<int, string>() {
+            lstTest.Add(new Test() { question = "你认为自己更喜欢在以下哪一个城市中生活？", answer = new Dictionary<int, string>() {
                 {1,"丽江"},{3,"拉萨"},{5,"昆明"},{8,"西安"},{10,"杭州"},{15,"北京"}}});
-            lstTest = lstTestSub;
             anwserIntList = new int[15];
             InitializeComponent();
 
             //对象放置数据
-            List<RadioButton> lsb = new List<RadioButton>();
-            lsb.Add(rbtAns1);
-            lsb.Add(rbtAns2);
-            lsb.Add(rbtAns3);
-            lsb.Add(rbtAns4);
-            lsb.Add(rbtAns5);
-            lsb.Add(rbtAns6);
-            lsbRadioButton = lsb;
+            lsbRadioButton = new List<RadioButton>();
+            lsbRadioButton.Add(rbtAns1);
+            lsbRadioButton.Add(rbtAns2);
+            lsbRadioButton.Add(rbtAns3);
+            lsbRadioButton.Add(rbtAns4);
+            lsbRadioButton.Add(rbtAns5);
+            lsbRadioButton.Add(rbtAns6);
             for (int i = 0; i <= maxNum; i++)
             {
                 anwserIntList[i] = 0;

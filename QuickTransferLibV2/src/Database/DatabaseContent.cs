@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using Microsoft.Phone.Data.Linq;
 
 using QuickTransferLibV2.Logs;
+using QuickTransferLibV2.Configs;
 
 namespace QuickTransferLibV2.Database
 {
@@ -159,9 +160,8 @@ namespace QuickTransferLibV2.Database
 
                 // 设置数据库版本
                 var updater = GlobalDatabaseInstance.CreateDatabaseSchemaUpdater();
-                var databaseSchemaVersion = updater.DatabaseSchemaVersion;
 
-                updater.DatabaseSchemaVersion = 1;
+                updater.DatabaseSchemaVersion = ParamConst.DatabaseVersion;
                 updater.Execute();
             }
             catch (Exception exp)

@@ -133,7 +133,7 @@ namespace QuickTransferLibV2.Internet
 
         private string GetDownloadTempPath(string filePath)
         {
-            return @"/Download\" + System.IO.Path.GetFileName(filePath) + ".dl";
+            return DirectoryConst.m_TempDownloadDir + @"\" + System.IO.Path.GetFileName(filePath) + ".dl";
         }
 
         private bool ContinueDownload(DoWorkEventArgs e, string downloadName)

@@ -188,7 +188,7 @@ namespace QuickTransferLibV2.Internet
 
                 if (m_bContainsAddition)
                 {
-                    m_httpRequest.ContentType = "multipart/form-data;boundary=*****************************B44EFB158411";
+                    m_httpRequest.ContentType = "multipart/form-data;boundary=" + ParamConst.HttpBoundary;
                 }
                 //获取请求流
                 m_httpRequest.BeginGetRequestStream(RequestStreamCallback, null);

@@ -45,7 +45,7 @@ namespace QuickTransferLibV2.Logs
 
         private static void SaveLogToFile()
         {
-            string fileName = "/Logs/" + DateTime.Now.ToShortDateString().Replace('/','_') + ".log";
+            string fileName = DirectoryConst.m_LogFileDir + "/" + DateTime.Now.ToShortDateString().Replace('/','_') + ".log";
 
             try
             {
@@ -292,9 +292,9 @@ namespace QuickTransferLibV2.Logs
 
         public static void InitLogger()
         {
-            if (!QuickTransferLibV2.Configs.GlobalConfigInstance.m_IsolatedStorage.DirectoryExists("/Logs"))
+            if (!QuickTransferLibV2.Configs.GlobalConfigInstance.m_IsolatedStorage.DirectoryExists(DirectoryConst.m_LogFileDir))
             {
-                QuickTransferLibV2.Configs.GlobalConfigInstance.m_IsolatedStorage.CreateDirectory("/Logs");
+                QuickTransferLibV2.Configs.GlobalConfigInstance.m_IsolatedStorage.CreateDirectory(DirectoryConst.m_LogFileDir);
             }
         }
     }

@@ -104,11 +104,11 @@ namespace QuickTransferLibV2.Misc
         {
             if (bIsThumb)
             {
-                return "/Faces/Thumb/" + Path.GetFileName(serverURL);
+                return DirectoryConst.m_FacesThumbDir + "/" + Path.GetFileName(serverURL);
             }
             else
             {
-                return "/Faces/" + Path.GetFileName(serverURL);
+                return DirectoryConst.m_FacesImageDir + "/" + Path.GetFileName(serverURL);
             }
         }
 
@@ -116,11 +116,11 @@ namespace QuickTransferLibV2.Misc
         {
             if (bIsThumb)
             {
-                return "/ReceiveImage/Thumb/" + Path.GetFileName(serverURL);
+                return DirectoryConst.m_ReceiveThumbDir + "/" + Path.GetFileName(serverURL);
             }
             else
             {
-                return "/ReceiveImage/" + Path.GetFileName(serverURL);
+                return DirectoryConst.m_ReceiveImageDir + "/" + Path.GetFileName(serverURL);
             }
         }
 
@@ -128,11 +128,11 @@ namespace QuickTransferLibV2.Misc
         {
             if (bIsThumb)
             {
-                return "/Share/Thumb/" + Path.GetFileName(serverURL);
+                return DirectoryConst.m_ClubThumbDir + "/" + Path.GetFileName(serverURL);
             }
             else
             {
-                return "/Share/" + Path.GetFileName(serverURL);
+                return DirectoryConst.m_ClubImageDir + "/" + Path.GetFileName(serverURL);
             }
         }
     }

@@ -121,13 +121,11 @@ namespace QuickTransferLibV2.Procedure
                         foreach (ReceiveInfo receivedNewMsg in respMsgReceved._msgReceived)
                         {
                             ReceiveInfo item = receivedNewMsg;
-                            var ignored = Deployment.Current.Dispatcher;
-
                             Action userInterfaceAction = () =>
                                                                   {
                                                                       GlobalConfigInstance.MsgItemViewModel.SetMessageStatus(item, MessageStatus.ReceivedMessage);
                                                                   };
-                            ignored.BeginInvoke(userInterfaceAction);
+                            Deployment.Current.Dispatcher.BeginInvoke(userInterfaceAction);
                             GlobalConfigInstance.SendMsgViewModel.SetMesssageStatus(receivedNewMsg, MessageStatus.ReceivedMessage);
                         }
                     }
@@ -145,13 +143,11 @@ namespace QuickTransferLibV2.Procedure
                         foreach (ReceiveInfo receivedNewMsg in respMsgReaded._msgReceived)
                         {
                             ReceiveInfo item = receivedNewMsg;
-                            var ignored = Deployment.Current.Dispatcher;
-
                             Action userInterfaceAction = () =>
                                                                   {
                                                                       GlobalConfigInstance.MsgItemViewModel.SetMessageStatus(item, MessageStatus.ReadedMessage);
                                                                   };
-                            ignored.BeginInvoke(userInterfaceAction);
+                            Deployment.Current.Dispatcher.BeginInvoke(userInterfaceAction);
                             GlobalConfigInstance.SendMsgViewModel.SetMesssageStatus(receivedNewMsg, MessageStatus.ReadedMessage); 
                         }
                     }
@@ -182,8 +178,6 @@ namespace QuickTransferLibV2.Procedure
                     GlobalConfigInstance.SendMsgViewModel.DeleteMessageByImageId(respVerifyMsg._pictureID,respVerifyMsg._descriptInfo);
                     try
                     {
-                        var ignored = Deployment.Current.Dispatcher;
-                       
                         Action userInterfaceAction = () =>
                            {
                                Coding4Fun.Phone.Controls.ToastPrompt toast = new Coding4Fun.Phone.Controls.ToastPrompt
@@ -211,7 +205,7 @@ namespace QuickTransferLibV2.Procedure
                                 toast.TextWrapping = TextWrapping.Wrap;
                                 toast.Show(); 
                            };
-                        ignored.BeginInvoke(userInterfaceAction);
+                        Deployment.Current.Dispatcher.BeginInvoke(userInterfaceAction);
                     }
                     catch (Exception ex)
                     {
@@ -370,10 +364,6 @@ namespace QuickTransferLibV2.Procedure
                         }
                         else
                         {
-                            int tempType = (int)TransferType.TaskTypeDownloadTask;
-                            string urlX = msgContent.ImageURL;
-                            string pathX = msgContent.ImagePath;
-                            long idX = msgContent.AutoId;
                             ProgressChangedEventHandler progressHandler = new ProgressChangedEventHandler((psender, pe) =>
                                   {
                                       Deployment.Current.Dispatcher.BeginInvoke(() =>
@@ -399,18 +389,17 @@ namespace QuickTransferLibV2.Procedure
                                         MsgReceived_Request request = new MsgReceived_Request(new ReceiveInfo(msgContent.SendIndex, msgContent.ImageId, msgContent.PhoneNumber));
                                         ResportImageReceived(request);
                                         GlobalConfigInstance.SendMsgViewModel.SetMesssageStatus(msgContent.AutoId, MessageStatus.ReceivedMessage); 
-                                        var ignored = Deployment.Current.Dispatcher;
                                         Action userInterfaceAction= () =>
                                         {
                                             AutoShowMessage(msgContent);
                                            
                                         };
-                                        ignored.BeginInvoke(userInterfaceAction);
+                                        Deployment.Current.Dispatcher.BeginInvoke(userInterfaceAction);
                                     }
                                     Logger.LoggerToFile("{0} tastk.............Complete OK", msgContent.ThumbURL); 
                                 });
                         
-                            HttpTaskPool.CreateHttpTransferTask((TransferType)tempType, urlX, pathX, idX,
+                            HttpTaskPool.CreateHttpTransferTask(TransferType.TaskTypeDownloadTask, msgContent.ImageURL, msgContent.ImagePath, msgContent.AutoId,
                                 progressHandler,completeHander);
                         }
                         Logger.LoggerToFile("{0} tastk.............Complete OK", msgContent.ThumbURL); 

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Runtime.Serialization;
+using QuickTransferLibV2.Configs;
 
 namespace QuickTransferLibV2.Protocol
 {
@@ -8,9 +9,9 @@ namespace QuickTransferLibV2.Protocol
     public class ChangePassword_Request
     {
         [DataMember(IsRequired = true, Order = 1, Name = "FID")]
-        public int _functionID = 6;
+        public int _functionID = ChangePasswordProtocol.PROTOCOL_ID;
         [DataMember(IsRequired = true, Order = 2, Name = "PV")]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
         [DataMember(IsRequired = true, Order = 3, Name = "SID")]
         public string _certigierID { get; set; }
         [DataMember(IsRequired = true, Order = 4, Name = "OUP")]

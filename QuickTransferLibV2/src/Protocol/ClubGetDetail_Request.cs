@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using QuickTransferLibV2.Configs;
 
 
 namespace QuickTransferLibV2.Protocol
@@ -7,10 +8,10 @@ namespace QuickTransferLibV2.Protocol
 	public class ClubGetDetail_Request
 	{
 		[DataMember(Name = "FID", IsRequired = true, Order = 1)]
-		public int _functionID = 29;
+		public int _functionID = ClubGetDetailProtocol.PROTOCOL_ID;
 
 		[DataMember(Name = "PV", IsRequired = true,Order=2)]
-		public string _protocolVersion = "1.0";
+		public string _protocolVersion = ParamConst.ProtocolVersion;
 		
 		[DataMember(Name = "SID", IsRequired = true, Order = 3)]
 		public string _certigierID { get; set; }

@@ -14,10 +14,10 @@ namespace QuickTransferLibV2.Protocol
 
         //FID
         [DataMember(Name = "FID", IsRequired = true, Order = 1)]
-        public int _functionID = 31;
+        public int _functionID = ClubSetPicCountProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         //SID
         [DataMember(Name = "SID", IsRequired = true, Order = 3)]

@@ -13,10 +13,10 @@ namespace QuickTransferLibV2.Protocol
     public class Feedback_Request
     {
         [DataMember(Name = "FID", IsRequired = true, Order = 1)]
-        public int _functionID = 15;
+        public int _functionID = FeedbackProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         [DataMember(Name = "SID", IsRequired = true, Order = 3)]
         public string _certigierID { get; set; }

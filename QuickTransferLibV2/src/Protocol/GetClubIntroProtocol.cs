@@ -39,10 +39,10 @@ namespace QuickTransferLibV2.Protocol
     public class ClubGetIntro_Request
     {
         [DataMember(Name = "FID", IsRequired = true, Order = 1)]
-        public int _functionID = 28;
+        public int _functionID = ClubGetIntroProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         [DataMember(Name = "SID", IsRequired = true, Order = 3)]			//机顶盒的ID
         public string _certigierID { get; set; }

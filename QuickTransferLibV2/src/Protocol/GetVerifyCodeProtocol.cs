@@ -12,10 +12,10 @@ namespace QuickTransferLibV2.Protocol
     public class GetVerifyCode_Request
     {
         [DataMember(Name = "FID", IsRequired = true, Order = 1)]
-        public int _functionID = 2;
+        public int _functionID = GetVerifyCodeProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         [DataMember(Name = "PN", IsRequired = true, Order = 3)]			//用户电话号码
         public string _phoneNumber { get; set; }

@@ -22,15 +22,15 @@ namespace QuickTransferLibV2.Protocol
             _deviceCode = VariableParam.m_PushNotifyAddress;
             _countryID = CL;
             _vendorInfo = HelperDevice.GetVNString();
-            _deviceOS = 4;
+            _deviceOS = ParamConst.OS_WindowsPhone7_5;
             _releaseShop = 2001;
         }
 
         [DataMember(Name = "FID", IsRequired = true, Order = 1)]
-        public int _functionID=4;
+        public int _functionID=LogonProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion="1.0";
+        public string _protocolVersion=ParamConst.ProtocolVersion;
 
         [DataMember(Name = "PN", IsRequired = true, Order = 3)]
         public string _phoneNumber { get; set; }

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using QuickTransferLibV2.Configs;
 
 namespace QuickTransferLibV2.Protocol
 {
@@ -6,9 +7,9 @@ namespace QuickTransferLibV2.Protocol
     public class Logout_Request
     {
         [DataMember(IsRequired = true, Order = 1, Name = "FID")]
-        public int _functionID = 27;
+        public int _functionID = LogoutProtocol.PROTOCOL_ID;
         [DataMember(IsRequired = true, Order = 2, Name = "PV")]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
         [DataMember(IsRequired = true, Order = 3, Name = "SID")]
         public string _certigierID { get; set; }
    

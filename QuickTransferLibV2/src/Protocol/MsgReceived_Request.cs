@@ -14,7 +14,7 @@ namespace QuickTransferLibV2.Protocol
         public int _functionID = 17;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         //array
         //ssn

@@ -10,10 +10,10 @@ namespace QuickTransferLibV2.Protocol
     {
         //FID用于标识协议ID
         [DataMember(Name = "FID", IsRequired = true, Order = 1)]
-        public int _functionID = 11;
+        public int _functionID = PreSendImageProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         //SSN
         [DataMember(Name = "SSN", IsRequired = true, Order = 3)]

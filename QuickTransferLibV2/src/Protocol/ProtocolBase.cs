@@ -141,14 +141,14 @@ namespace QuickTransferLibV2.Protocol
 				bAddition = true;
 			}
 
-			sb.AppendLine("--*****************************B44EFB158411");
+			sb.AppendLine("--" + ParamConst.HttpBoundary);
 			sb.AppendLine("Content-Disposition: form-data; name=\"Data\"");
 			sb.AppendLine();
 			sb.AppendLine(ObjectToJsonString());
 
 			if (bAddition)
 			{
-				sb.AppendLine("--*****************************B44EFB158411");
+				sb.AppendLine("--" + ParamConst.HttpBoundary);
 
 				if (bUsedDefaultName)
 				{
@@ -163,7 +163,7 @@ namespace QuickTransferLibV2.Protocol
 			sb.AppendLine();
 
 			byte[] httpContentBytes = System.Text.Encoding.UTF8.GetBytes(sb.ToString());
-			byte[] httpEndByte = System.Text.Encoding.UTF8.GetBytes("\r\n--*****************************B44EFB158411--\r\n");
+			byte[] httpEndByte = System.Text.Encoding.UTF8.GetBytes("\r\n--" + ParamConst.HttpBoundary + "--\r\n");
 
 
 			// 构造数据流
@@ -186,7 +186,7 @@ namespace QuickTransferLibV2.Protocol
 			streamToServer.Seek(0, System.IO.SeekOrigin.Begin);
 
 			m_HttpInterface = new NetHttpInterface();
-			sb.AppendLine("\r\n--*****************************B44EFB158411--");
+			sb.AppendLine("\r\n--" + ParamConst.HttpBoundary + "--");
 			m_RequestString = sb.ToString();
 			m_HttpInterface.BegingHttpInterfaceInvoke(m_ServerAddr, streamToServer.ToArray(), null, OnTaskComleted, true);
 			streamToServer.Close();

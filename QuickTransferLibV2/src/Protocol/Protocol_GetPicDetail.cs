@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
+using QuickTransferLibV2.Configs;
 
 namespace QuickTransferLibV2.Protocol
 {
@@ -14,7 +15,7 @@ namespace QuickTransferLibV2.Protocol
         public int _functionID = ClubGetPicDetailProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         [DataMember(Name = "SID", IsRequired = true, Order = 3)]
         public string _certigierID { get; set; }

@@ -54,7 +54,7 @@ namespace QuickTransferLibV2.Protocol
         /*    Top some statment */
         /************************/
         
-        protected override int PUSH_PROTOCOL_ID { get { return 16; } }
+        protected override int PUSH_PROTOCOL_ID { get { return (int)ProtocolFuntionEnum.PushMessage; } }
 
         /************************************/
         /*    Construction and protocol API */

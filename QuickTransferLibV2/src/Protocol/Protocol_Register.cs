@@ -17,7 +17,7 @@ namespace QuickTransferLibV2.Protocol
         public int _functionID = RegisterProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         [DataMember(Name = "PN", IsRequired = true, Order = 3)]
         public string _phoneNumber { get; set; }

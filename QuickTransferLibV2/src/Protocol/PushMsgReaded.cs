@@ -27,7 +27,7 @@ namespace QuickTransferLibV2.Protocol
     {
         protected override int PUSH_PROTOCOL_ID
         {
-            get { return 20; }
+            get { return (int)ProtocolFuntionEnum.PushMsgRead; }
         }
     }
 

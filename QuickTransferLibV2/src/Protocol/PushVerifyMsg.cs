@@ -31,6 +31,6 @@ namespace QuickTransferLibV2.Protocol
     // 服务器推送验证消息类
     public class PushVerifyMsgProtocol : PushProtocolBase<PushVerifyMsg_Resposne>
     {
-        protected override int PUSH_PROTOCOL_ID { get { return 34; } }
+        protected override int PUSH_PROTOCOL_ID { get { return (int)ProtocolFuntionEnum.PushVerifyMsg; } }
     }
 }

@@ -13,7 +13,7 @@ namespace QuickTransferLibV2.Protocol
         public int _functionID = 13;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         //SSN
         [DataMember(Name = "SSN", IsRequired = true, Order = 3)]

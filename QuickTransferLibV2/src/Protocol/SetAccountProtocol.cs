@@ -3,6 +3,7 @@ using System.Text;
 using System.Runtime.Serialization;
 using QuickTransferLibV2.Logs;
 using QuickTransferLibV2.Internet;
+using QuickTransferLibV2.Configs;
 
 namespace QuickTransferLibV2.Protocol
 {
@@ -16,7 +17,7 @@ namespace QuickTransferLibV2.Protocol
         public int _functionID = SetAccountProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         [DataMember(Name = "SID", IsRequired = true, Order = 3)]
         public string _certigierID { get; set; }

@@ -16,10 +16,10 @@ namespace QuickTransferLibV2.Protocol
 
         //FID
         [DataMember(Name = "FID", IsRequired = true, Order = 1)]
-        public int _functionID = 3;
+        public int _functionID = SetPasswordProtocol.PROTOCOL_ID;
 
         [DataMember(Name = "PV", IsRequired = true, Order = 2)]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
 
         //PN
         [DataMember(Name = "PN", IsRequired = true, Order = 3)]

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using QuickTransferLibV2.Configs;
 
 namespace QuickTransferLibV2.Protocol
 {
@@ -7,9 +8,9 @@ namespace QuickTransferLibV2.Protocol
     public class VerifyCode_Request
     {
         [DataMember(IsRequired = true, Order = 1, Name = "FID")]
-        public int _functionID = 1;
+        public int _functionID = VerifyCodeProtocol.PROTOCOL_ID;
         [DataMember(IsRequired = true, Order = 2, Name = "PV")]
-        public string _protocolVersion = "1.0";
+        public string _protocolVersion = ParamConst.ProtocolVersion;
         [DataMember(IsRequired = true, Order = 3, Name = "PN")]
         public string _phoneNumber { get; set; }
         [DataMember(IsRequired = true, Order = 4, Name = "VERC")]
